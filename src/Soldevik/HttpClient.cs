@@ -1,0 +1,394 @@
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using RestSharp;
+using System;
+using System.Linq;
+using System.Net;
+using System.Text.Json;
+using System.Threading;
+using System.Threading.Tasks;
+
+namespace Soldevik
+{
+    public static class HttpClient
+    {
+        private static readonly RestClient BaseUrlClient = new RestClient("https://voicestudio.example/");
+        private static readonly RestClient APIClient = new RestClient("https://api.voicestudio.example/");
+        private static readonly RestClient VoiceAPIClient = new RestClient("https://voicestudio.example/public-assets/voice/");
+
+        public static async Task<HttpResponse> GetPluginVersion()
+        {
+            SetSecurityProtocol();
+            var request = new RestRequest("/windows/check-ppt-version", Method.Get);
+            var response = await APIClient.ExecuteAsync(request);
+            return ExtractResponse(response);
+        }
+
+        public static HttpStatusCode RefreshIdToken(string refreshToken, ref string responseContent)
+        {
+            SetSecurityProtocol();
+
+            var client = new RestClient("https://securetoken.googleapis.com");
+            var request = new RestRequest($"{"/v1/token"}", Method.Post);
+            request.AddQueryParameter("key", "YOUR_API_KEY");
+            request.AddQueryParameter("grant_type", "refresh_token");
+            request.AddQueryParameter("refresh_token", refreshToken ?? "");
+            var response = client.Execute(request);
+            HttpStatusCode statusCode = HttpStatusCode.OK;
+            if (response.StatusCode == statusCode)
+            {
+                responseContent = response.Content;
+            }
+            else
+            {
+                statusCode = response.StatusCode;
+            }
+
+            return statusCode;
+        }
+
+        public static async Task<HttpResponse> GetSampleAudioDataAsync(string voiceAvatar)
+        {
+            SetSecurityProtocol();
+            var request = new RestRequest($"{voiceAvatar}.mp3", Method.Get);
+            var response = await VoiceAPIClient.ExecuteAsync(request);
+
+            HttpResponse res = new HttpResponse();
+            res.StatusCode = response.StatusCode;
+            if (response.IsSuccessStatusCode)
+            {
+                res.RawBytes = response.RawBytes;
+            }
+            else
+            {
+                Serilog.Log.Error($"Failed to download audio. Status Code: {response.StatusCode}, Error Message: {response.ErrorMessage}");
+            }
+            return res;
+        }
+
+        public static async Task<HttpResponse> GetAudioDataAsync(string audioUrl, CancellationToken cancellationToken)
+        {
+            SetSecurityProtocol();
+            //API Request
+            var client = new RestClient(audioUrl);
+            var request = new RestRequest("", Method.Get);
+            var response = await client.ExecuteAsync(request, cancellationToken);
+
+            HttpResponse res = new HttpResponse();
+            res.StatusCode = response.StatusCode;
+            if (response.IsSuccessStatusCode)
+            {
+                res.RawBytes = response.RawBytes;
+            }
+            else
+            {
+                Serilog.Log.Error($"Failed to download audio. Status Code: {response.StatusCode}, Error Message: {response.ErrorMessage}");
+            }
+            return res;
+        }
+
+        public static async Task<HttpResponse> GetUserState(string idToken)
+        {
+            SetSecurityProtocol();
+
+            //API Request
+            var request = new RestRequest("generic/user/state", Method.Get);
+            request.AddHeader("Origin", "WINDOWS_PLUGIN");
+            request.AddHeader("idToken", idToken ?? "");
+            var response = await APIClient.ExecuteAsync(request);
+            return ExtractResponse(response);
+        }
+
+        public static async Task<HttpResponse> GetListOfWorspacesAsync(string idToken)
+        {
+            SetSecurityProtocol();
+
+            //API Request
+            var request = new RestRequest("generic/list-workspaces", Method.Get);
+            request.AddHeader("Origin", "WINDOWS_PLUGIN");
+            request.AddHeader("idToken", idToken ?? "");
+            var response = await APIClient.ExecuteAsync(request);
+            return ExtractResponse(response);
+        }
+
+        public static async Task<HttpResponse> GetCheckPronunciationAsync(string idToken, string projectId, string voiceId, string requestBody, CancellationToken cancellationToken)
+        {
+            SetSecurityProtocol();
+
+            //API Request
+            var request = new RestRequest($"Prod/project/{projectId}/check-pronunciation/{voiceId}", Method.Post);
+            request.AddHeader("Origin", "WINDOWS_PLUGIN");
+            request.AddHeader("idToken", idToken ?? "");
+            request.AddJsonBody(requestBody);
+            var response = await BaseUrlClient.ExecuteAsync(request, cancellationToken);
+            return ExtractResponse(response);
+        }
+
+        public static async Task<HttpResponse> GetProjectDetailsAsync(string idToken, string projectId, string workspaceId, string filename)
+        {
+            SetSecurityProtocol();
+
+            //API Request
+            var request = new RestRequest($"/Prod/ppt/project/" + projectId, Method.Post);
+            request.AddHeader("idToken", $"{idToken}");
+            request.AddHeader("workspaceId", workspaceId ?? "");
+            request.AddJsonBody("\"" + filename + "\"");
+            var response = await BaseUrlClient.ExecuteAsync(request);
+            return ExtractResponse(response);
+        }
+
+        public static async Task<HttpResponse> GetPPTState(string idToken, string workspaceId)
+        {
+            SetSecurityProtocol();
+
+            //API Request
+            var request = new RestRequest($"/Prod/ppt/state", Method.Post);
+            request.AddHeader("idToken", $"{idToken}");
+            request.AddHeader("workspaceId", workspaceId ?? "");
+            var response = await BaseUrlClient.ExecuteAsync(request);
+            return ExtractResponse(response);
+        }
+
+        public static async Task<HttpResponse> SyncSubBlockPropertiesAsync(string idToken, string projectId, string workspaceId, string requestBody)
+        {
+            SetSecurityProtocol();
+
+            //API Request
+            var request = new RestRequest($"/Prod/v2/project/{projectId}/sync-sub-block-properties", Method.Post);
+            request.AddHeader("Origin", "WINDOWS_PLUGIN");
+            request.AddHeader("idToken", idToken ?? "");
+            request.AddHeader("workspaceId", workspaceId ?? "");
+            request.AddJsonBody(requestBody);
+            var response = await BaseUrlClient.ExecuteAsync(request);
+            return ExtractResponse(response);
+        }
+
+        public static async Task<HttpResponse> SyncSubBlockOrderAsync(string idToken, string projectId, string workspaceId, string requestBody)
+        {
+            SetSecurityProtocol();
+
+            //API Request
+            var request = new RestRequest($"/Prod/v2/project/{projectId}/sync-sub-block-order", Method.Post);
+            request.AddHeader("Origin", "WINDOWS_PLUGIN");
+            request.AddHeader("idToken", idToken ?? "");
+            request.AddHeader("workspaceId", workspaceId ?? "");
+            request.AddJsonBody(requestBody);
+            var response = await BaseUrlClient.ExecuteAsync(request);
+            return ExtractResponse(response);
+        }
+
+        public static async Task<HttpResponse> SyncOrderBlockAsync(string idToken, string projectId, string workspaceId, string requestBody)
+        {
+            SetSecurityProtocol();
+
+            //API Request
+            var request = new RestRequest($"/Prod/v2/project/{projectId}/sync-order/BLOCK", Method.Post);
+            request.AddHeader("Origin", "WINDOWS_PLUGIN");
+            request.AddHeader("idToken", idToken ?? "");
+            request.AddHeader("workspaceId", workspaceId ?? "");
+            request.AddJsonBody(requestBody);
+            var response = await BaseUrlClient.ExecuteAsync(request);
+            return ExtractResponse(response);
+        }
+
+        public static async Task<HttpResponse> SyncBlockPropertiesAsync(string idToken, string projectId, string workspaceId, string requestBody)
+        {
+            SetSecurityProtocol();
+
+            //API Request
+            var request = new RestRequest($"/Prod/v2/project/{projectId}/sync-block-properties", Method.Post);
+            request.AddHeader("Origin", "WINDOWS_PLUGIN");
+            request.AddHeader("idToken", idToken ?? "");
+            request.AddHeader("workspaceId", workspaceId ?? "");
+            request.AddJsonBody(requestBody);
+            var response = await BaseUrlClient.ExecuteAsync(request);
+            return ExtractResponse(response);
+        }
+
+        public static async Task<HttpResponse> GetPronunciationSuggestions(string idToken, string workspaceId, string voiceId, string word)
+        {
+            SetSecurityProtocol();
+
+            //API Request
+            var request = new RestRequest($"/Prod/v2/pronunciation/suggest/{voiceId}?word={word}", Method.Get);
+            request.AddHeader("Origin", "WINDOWS_PLUGIN");
+            request.AddHeader("idToken", idToken ?? "");
+            request.AddHeader("workspaceId", workspaceId ?? "");
+            var response = await BaseUrlClient.ExecuteAsync(request);
+            return ExtractResponse(response);
+        }
+
+        public static async Task<HttpResponse> GetUserVoicesAsync(string idToken, string workspaceId)
+        {
+            SetSecurityProtocol();
+
+            //API Request
+            var request = new RestRequest($"generic/user/voices/{workspaceId}", Method.Get);
+            request.AddHeader("Origin", "WINDOWS_PLUGIN");
+            request.AddHeader("idToken", idToken ?? "");
+            var response = await APIClient.ExecuteAsync(request);
+            return ExtractResponse(response);
+        }
+
+        public static async Task<HttpResponse> RenderSubBlocks(string idToken, string projectId, string workspaceId, string requestBody, CancellationToken cancellationToken)
+        {
+            SetSecurityProtocol();
+
+            //API Request
+            var request = new RestRequest($"/Prod/v2/project/{projectId}/render-sub-blocks", Method.Post);
+            request.AddHeader("Origin", "WINDOWS_PLUGIN");
+            request.AddHeader("idToken", idToken ?? "");
+            request.AddHeader("workspaceId", workspaceId ?? "");
+            request.AddJsonBody(requestBody);
+            var response = await BaseUrlClient.ExecuteAsync(request, cancellationToken);
+            return ExtractResponse(response);
+        }
+
+        public static async Task<HttpResponse> RenderSubBlocksStatus(string idToken, string projectId, string workspaceId, string requestBody, CancellationToken cancellationToken)
+        {
+            SetSecurityProtocol();
+
+            //API Request
+            var request = new RestRequest($"/Prod/v2/project//{projectId}/render-sub-blocks-status", Method.Post);
+            request.AddHeader("Origin", "WINDOWS_PLUGIN");
+            request.AddHeader("idToken", idToken ?? "");
+            request.AddHeader("workspaceId", workspaceId ?? "");
+            request.AddJsonBody(requestBody);
+            var response = await BaseUrlClient.ExecuteAsync(request, cancellationToken);
+            return ExtractResponse(response);
+        }
+
+        public static async Task<HttpResponse> SyncPronunciationAsync(string idToken, string workspaceId, string requestBody)
+        {
+            SetSecurityProtocol();
+
+            //API Request
+            var request = new RestRequest($"/Prod/v2/pronunciation/sync/PRIVATE", Method.Post);
+            request.AddHeader("Origin", "WINDOWS_PLUGIN");
+            request.AddHeader("idToken", idToken ?? "");
+            request.AddHeader("workspaceId", workspaceId ?? "");
+            request.AddJsonBody(requestBody);
+            var response = await BaseUrlClient.ExecuteAsync(request);
+            return ExtractResponse(response);
+        }
+
+        public static async Task<HttpResponse> PronunciationLibraryAsync(string idToken, string workspaceId)
+        {
+            SetSecurityProtocol();
+
+            //API Request
+            var request = new RestRequest($"/Prod/v2/pronunciation/library", Method.Get);
+            request.AddHeader("Origin", "WINDOWS_PLUGIN");
+            request.AddHeader("idToken", idToken ?? "");
+            request.AddHeader("workspaceId", workspaceId ?? "");
+            var response = await BaseUrlClient.ExecuteAsync(request);
+            return ExtractResponse(response);
+        }
+
+        public static async Task<HttpResponse> SavePronunciationsBulkAsync(string idToken, string workspaceId, string projectId, string requestBody)
+        {
+            SetSecurityProtocol();
+
+            //API Request
+            var request = new RestRequest($"/Prod/project/{projectId}/save-pronunciations-bulk", Method.Post);
+            request.AddHeader("Origin", "WINDOWS_PLUGIN");
+            request.AddHeader("idToken", idToken ?? "");
+            request.AddHeader("workspaceId", workspaceId ?? "");
+            request.AddJsonBody(requestBody);
+            var response = await BaseUrlClient.ExecuteAsync(request);
+            return ExtractResponse(response);
+        }
+
+        public static async Task<HttpResponse> ExportTranscriptionFileAsync(string idToken, string projectId, string workspaceId, string requestBody)
+        {
+            SetSecurityProtocol();
+
+            //API Request
+            var request = new RestRequest($"/Prod/project/{projectId}/export-transcription-file", Method.Post);
+            request.AddHeader("Origin", "WINDOWS_PLUGIN");
+            request.AddHeader("idToken", idToken ?? "");
+            request.AddHeader("workspaceId", workspaceId ?? "");
+            request.AddJsonBody(requestBody);
+            var response = await BaseUrlClient.ExecuteAsync(request);
+            return ExtractResponse(response);
+        }
+
+        public static async Task<HttpResponse> ExportTextFileStatusAsync(string idToken, string projectId, string workspaceId, string taskId)
+        {
+            SetSecurityProtocol();
+
+            //API Request
+            var request = new RestRequest($"/Prod/project/{projectId}/export-text-file-status/{taskId}", Method.Get);
+            request.AddHeader("Origin", "WINDOWS_PLUGIN");
+            request.AddHeader("idToken", idToken ?? "");
+            request.AddHeader("workspaceId", workspaceId ?? "");
+            var response = await BaseUrlClient.ExecuteAsync(request);
+            return ExtractResponse(response);
+        }
+
+        public static async Task<HttpResponse> PostMixPanelEventsAsync(string idToken, string workspaceId, string requestBody)
+        {
+            SetSecurityProtocol();
+
+            //API Request
+            var request = new RestRequest($"/generic/send-event", Method.Post);
+            request.AddHeader("idToken", idToken ?? "");
+            request.AddHeader("Origin", "WINDOWS_PLUGIN");
+            request.AddHeader("workspaceId", workspaceId ?? "");
+            request.AddJsonBody(requestBody);
+            var response = await APIClient.ExecuteAsync(request);
+            return ExtractResponse(response);
+        }
+
+        public static async Task<HttpResponse> GetZipFileAsync(string audioUrl)
+        {
+            SetSecurityProtocol();
+
+            //API Request
+            var client = new RestClient(audioUrl);
+            var request = new RestRequest("", Method.Get);
+            var response = await client.ExecuteAsync(request);
+
+            HttpResponse res = new HttpResponse();
+            res.StatusCode = response.StatusCode;
+            if (response.IsSuccessStatusCode)
+            {
+                res.RawBytes = response.RawBytes;
+            }
+            else
+            {
+                Serilog.Log.Error($"Failed to download zip file. Status Code: {response.StatusCode}, Error Message: {response.ErrorMessage}");
+            }
+            return res;
+        }
+
+        // Private Methods
+
+        private static HttpResponse ExtractResponse(RestResponse response)
+        {
+            HttpResponse res = new HttpResponse();
+            res.StatusCode = response.StatusCode;
+
+            if (response.IsSuccessStatusCode)
+            {
+                res.Content = response.Content;
+                var dateString = response.Headers.Where(x => x.Name == "Date").Select(x => x.Value).FirstOrDefault();
+                if(dateString != null)
+                res.DateTime = dateString.ToString();
+            }
+            else
+            {
+                res.Content = string.IsNullOrEmpty(response.Content) ? string.Empty : response.Content;
+                Serilog.Log.Error($"Request failed, ErrorMessage = {response.ErrorMessage}, StatusCode = {response.StatusCode}, Content = {res.Content}");
+            }
+
+            return res;
+        }
+
+        private static void SetSecurityProtocol()
+        {
+            ServicePointManager.SecurityProtocol = SecurityProtocolType.Ssl3 | SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
+        }
+
+    }
+}

@@ -1,0 +1,10 @@
+namespace Soldevik
+{
+    /// <summary>
+    /// Service response wrapping a Workspace.
+    /// </summary>
+    public class WorkspaceWrapperResponse
+    {
+        public Workspace Workspace { get; set; }
+    }
+}
