@@ -1,6 +1,5 @@
 namespace Soldevik
 {
-    using global::melvebex.Soldevik.SoldevikPresentation;
     using System.Net;
     using System.Threading;
     using System.Threading.Tasks;

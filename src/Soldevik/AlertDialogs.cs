@@ -10,12 +10,12 @@ namespace Soldevik
         /// Shows a modal confirmation owned by the active presentation window; exactly one of the
         /// two callbacks runs after it closes.
         /// </summary>
-        public static void ShowMessageDialog(String title, String message, Action YesCallback, Action NoCallback, String confirmButtonText = "Yes", String cancelButtonText = "No")
+        public static void ShowMessageDialog(String title, String message, System.Action YesCallback = null, System.Action NoCallback = null, String confirmButtonText = "Yes", String cancelButtonText = "No")
         {
             Globals.LOG_FUNCTION();
             ShowDialog(title, message, YesCallback, NoCallback, confirmButtonText, cancelButtonText);
         }
-        private static void ShowDialog(String title, String message, Action YesCallback, Action NoCallback, String confirmButtonText, String cancelButtonText)
+        private static void ShowDialog(String title, String message, System.Action YesCallback, System.Action NoCallback, String confirmButtonText, String cancelButtonText)
         {
             Globals.LOG_FUNCTION();
 

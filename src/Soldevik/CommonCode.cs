@@ -168,13 +168,13 @@ namespace Soldevik
         public static string GetSubBlockId()
         {
             // The "SBL" and "BLK" prefixes tell sub-block ids apart from block ids.
-            string subBlockId = NumberGenerator.GenerateId(filetype: "SBL");
+            string subBlockId = NumberGenerator.GenerateId(prefix: "SBL");
             return subBlockId;
         }
 
         public static string GetBlockID()
         {
-            string blockId = NumberGenerator.GenerateId(filetype: "BLK");
+            string blockId = NumberGenerator.GenerateId(prefix: "BLK");
             return blockId;
         }
 
@@ -402,8 +402,8 @@ namespace Soldevik
                 DateTime serverDateTimeObj;
                 if (string.IsNullOrEmpty(serverDateTime))
                 {
-                    // If response date is not there, setting time to 0 AD to disable PPT plug-in
-                    serverDateTimeObj = new DateTime(1, 1, 1);
+                    // If response date is not there, the latest time is used to disable PPT plug-in
+                    serverDateTimeObj = DateTime.MaxValue;
                 }
                 else
                 {

@@ -10,10 +10,11 @@ using System.Collections.Generic;
 using Serilog.Sinks.EventLog;
 using System;
 using System.IO;
+using Soldevik.Another;
 
 namespace Soldevik
 {
-    public class Globals
+    public class Globals : Interfaces.IAppContext
     {
         public Presentation ThisPresentation { get; set; }
         public Dispatcher Dispatcher { get; set; }

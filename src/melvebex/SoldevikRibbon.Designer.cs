@@ -90,6 +90,8 @@ namespace melvebex
 
         internal Microsoft.Office.Tools.Ribbon.RibbonTab tab1;
         internal Microsoft.Office.Tools.Ribbon.RibbonGroup group1;
+        internal Microsoft.Office.Tools.Ribbon.RibbonButton ButtonLaunchSoldevik;
+        internal Microsoft.Office.Tools.Ribbon.RibbonButton ButtonHelp;
     }
 
     [System.Diagnostics.DebuggerNonUserCode]

@@ -167,7 +167,7 @@ namespace melvebex.Dialogs
                 ParagraphId = SubBlockId
             };
 
-            Globals globals = CurrentContext.Get();
+            Soldevik.Globals globals = CurrentContext.Get();
             if (PronunciationState == PronunciationStateEnum.UPDATE_CUSTOM_PRONUNCIATION)
             {
                 // Edits the stored entry in place, matched by word ignoring case plus the
@@ -331,7 +331,7 @@ namespace melvebex.Dialogs
                         if (HttpStatusCode.OK == httpResponse.StatusCode)
                         {
                             CheckPronunciationResponse checkPronunciationResponse = JsonSerializer.Deserialize<CheckPronunciationResponse>(httpResponse.Content, options);
-                            if (checkPronunciationResponse.ResponseCode == ResponseCodes.NO_ERROR)
+                            if (checkPronunciationResponse.ResponseCode == ResponseCode.SUCCESS)
                             {
                                 httpResponse = await APIHelper.GetAudioDataAsync(checkPronunciationResponse.Url, CTS.Token);
                                 // After cancellation the window is closing, so the icon and cache
@@ -514,7 +514,7 @@ namespace melvebex.Dialogs
                 ParagraphId = SubBlockId
             };
 
-            Globals globals = CurrentContext.Get();
+            Soldevik.Globals globals = CurrentContext.Get();
             var index = globals.PronunciationList.Find(x => string.Equals(x.Word, DefaultWord, StringComparison.OrdinalIgnoreCase) && x.Alternate == alternate && x.SayAs == SayAs);
             if (index != null)
             {

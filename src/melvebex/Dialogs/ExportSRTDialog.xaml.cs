@@ -23,12 +23,12 @@ namespace melvebex.Dialogs
         public ExportSRTDialog()
         {
             InitializeComponent();
-            Globals.LOG_FUNCTION("ExportSRTDialog");
+            Soldevik.Globals.LOG_FUNCTION("ExportSRTDialog");
         }
 
         private async void Window_Loaded(object sender, RoutedEventArgs e)
         {
-            Globals.LOG_FUNCTION("Window_Loaded");
+            Soldevik.Globals.LOG_FUNCTION("Window_Loaded");
             string jsonString;
             MixPanelHelper mixPanelHelper = new MixPanelHelper();
             MixPanelRequest mixPanelRequest = mixPanelHelper.CreateEventForExportSRT();

@@ -1,0 +1,45 @@
+using System;
+using Xunit;
+
+namespace Soldevik.Tests
+{
+    public class VoiceCacheTests
+    {
+        [Fact]
+        public void StoredAudioComesBackDecryptedUntilDeleted()
+        {
+            var cache = new VoiceCache();
+            Assert.True(cache.InitializeDatabase("refresh-token", "PRJ" + Guid.NewGuid().ToString("N")));
+            byte[] audio = { 82, 73, 70, 70, 1, 2, 3, 4, 5 };
+
+            Assert.False(cache.IsVoiceDataAvailable("BLK1", "SBL1"));
+            cache.Store("BLK1", "SBL1", ref audio);
+            Assert.True(cache.IsVoiceDataAvailable("BLK1", "SBL1"));
+            Assert.False(cache.IsVoiceDataAvailable("BLK1", "SBL2"));
+
+            byte[] read = null;
+            cache.Retrieve("BLK1", "SBL1", ref read);
+            Assert.Equal(audio, read);
+
+            cache.Delete("BLK1", "SBL1");
+            Assert.False(cache.IsVoiceDataAvailable("BLK1", "SBL1"));
+            cache.Dispose();
+        }
+
+        [Fact]
+        public void InitializingAgainStartsEmpty()
+        {
+            var projectId = "PRJ" + Guid.NewGuid().ToString("N");
+            var cache = new VoiceCache();
+            cache.InitializeDatabase("token-a", projectId);
+            byte[] audio = new byte[100];
+            cache.Store("BLK1", "SBL1", ref audio);
+            cache.Dispose();
+
+            var other = new VoiceCache();
+            other.InitializeDatabase("token-a", projectId);
+            Assert.False(other.IsVoiceDataAvailable("BLK1", "SBL1"));
+            other.Dispose();
+        }
+    }
+}
