@@ -3,4 +3,6 @@
 set -euo pipefail
 cd "$(dirname "$0")/.."
 export MONO_IOMAP=all
-dotnet test tests/soldevik-power-point-vsto-addin-tst
+# One node: both test targets reference the WPF project, whose markup build must not run twice at once.
+dotnet build -m:1 tests/soldevik-power-point-vsto-addin-tst
+dotnet test --no-build tests/soldevik-power-point-vsto-addin-tst
