@@ -12,9 +12,18 @@ namespace Soldevik
 {
     public static class HttpClient
     {
-        private static readonly RestClient BaseUrlClient = new RestClient("https://voicestudio.example/");
-        private static readonly RestClient APIClient = new RestClient("https://api.voicestudio.example/");
-        private static readonly RestClient VoiceAPIClient = new RestClient("https://voicestudio.example/public-assets/voice/");
+        private static readonly RestClient BaseUrlClient = new RestClient(ServiceUrl("https://voicestudio.example/"));
+        private static readonly RestClient APIClient = new RestClient(ServiceUrl("https://api.voicestudio.example/"));
+        private static readonly RestClient VoiceAPIClient = new RestClient(ServiceUrl("https://voicestudio.example/") + "public-assets/voice/");
+
+        /// <summary>
+        /// The setting SOLDEVIK_SERVICE_URL (a root ending in "/"), when set, stands for every
+        /// service host; unset, the host given is used.
+        /// </summary>
+        internal static string ServiceUrl(string root)
+        {
+            return Environment.GetEnvironmentVariable("SOLDEVIK_SERVICE_URL") ?? root;
+        }
 
         public static async Task<HttpResponse> GetPluginVersion()
         {
@@ -28,7 +37,7 @@ namespace Soldevik
         {
             SetSecurityProtocol();
 
-            var client = new RestClient("https://securetoken.googleapis.com");
+            var client = new RestClient(ServiceUrl("https://securetoken.googleapis.com/"));
             var request = new RestRequest($"{"/v1/token"}", Method.Post);
             request.AddQueryParameter("key", "YOUR_API_KEY");
             request.AddQueryParameter("grant_type", "refresh_token");
@@ -380,6 +389,22 @@ namespace Soldevik
             {
                 res.Content = string.IsNullOrEmpty(response.Content) ? string.Empty : response.Content;
                 Serilog.Log.Error($"Request failed, ErrorMessage = {response.ErrorMessage}, StatusCode = {response.StatusCode}, Content = {res.Content}");
+            }
+
+            // A JSON object body carries the service's response code, message and extra data.
+            if (!string.IsNullOrEmpty(res.Content) && res.Content.TrimStart().StartsWith("{"))
+            {
+                try
+                {
+                    var baseResponse = System.Text.Json.JsonSerializer.Deserialize<CommonBaseResponse>(res.Content, new JsonSerializerOptions(JsonSerializerDefaults.Web));
+                    res.ResponseCode = baseResponse.ResponseCode;
+                    res.ResponseMessage = baseResponse.ResponseMessage;
+                    res.Extra = baseResponse.Extra;
+                }
+                catch (System.Text.Json.JsonException e)
+                {
+                    Serilog.Log.Warning($"Response body is not a service response: {e.Message}");
+                }
             }
 
             return res;

@@ -85,7 +85,7 @@ namespace Soldevik
             string source = System.Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes("ppt-plugin"));
             string encodeMsg = System.Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(port.ToString()));
 
-            return "https://studio.example/studio/login?type=" + type + "&source=" + source + "&port=" + encodeMsg;
+            return HttpClient.ServiceUrl("https://studio.example/") + "studio/login?type=" + type + "&source=" + source + "&port=" + encodeMsg;
         }
 
         public void SetProjectId(string projectId)
