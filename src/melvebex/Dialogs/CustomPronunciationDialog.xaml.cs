@@ -461,7 +461,7 @@ namespace melvebex.Dialogs
         /// Checks the leading bytes against two MP3 signatures and one WAV signature. Anything else
         /// is treated as MP3.
         /// </summary>
-        private static AudioFormat IdentifyAudioFormat(byte[] data)
+        internal static AudioFormat IdentifyAudioFormat(byte[] data)
         {
             if (data[0] == 0x49 && data[1] == 0x44 && data[2] == 0x33)
             {
