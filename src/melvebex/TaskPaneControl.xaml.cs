@@ -385,9 +385,24 @@ namespace melvebex
             PostMixPanelEvent(new MixPanelHelper().CreateEventForApplySettingsToAllBlocks(voice, style, speed, pitch));
         }
 
-        private void BlockControl_ButtonVoiceNameClick(object sender, EventArgs e)
+        /// <summary>
+        /// The voice picker: a new voice or style changes the block and makes it need rendering.
+        /// </summary>
+        private async void BlockControl_ButtonVoiceNameClick(object sender, EventArgs e)
         {
-            throw new NotImplementedException("issue 8");
+            Soldevik.Globals.LOG_FUNCTION();
+            BlockControl blockControl = (BlockControl)sender;
+            BlockV2 block = GetBlock(blockControl);
+            VoiceSelectionDialog dialog = new VoiceSelectionDialog(block.Voice, block.Style);
+            if (ShowDialogOverPowerPoint(dialog) != true)
+            {
+                return;
+            }
+            block.Voice = new Voice(dialog.SelectedVoice);
+            block.Style = dialog.SelectedStyle;
+            ShowVoiceSettings(blockControl, block);
+            MarkNotRendered(blockControl);
+            await Sync(APIHelper.SyncBlockProperties, new Dictionary<string, BlockProperties> { { block.BlockId, CommonCode.CreateBlockProperties(block) } });
         }
 
         private void ButtonSettings_Click(object sender, RoutedEventArgs e)
