@@ -524,11 +524,7 @@ namespace melvebex
                 return;
             }
             StopPlayback();
-            MemoryStream memoryStream = new MemoryStream(audio);
-            IWaveProvider provider = CustomPronunciationDialog.IdentifyAudioFormat(audio) == AudioFormat.WAV
-                ? (IWaveProvider)new WaveFileReader(memoryStream)
-                : new Mp3FileReader(memoryStream);
-            WavOutEvent.Init(provider);
+            WavOutEvent.Init(CreateWaveProvider(audio));
             PlayingBlock = blockControl;
             blockControl.MediaState = MediaStateEnum.PLAYING;
             WavOutEvent.Play();
@@ -556,6 +552,17 @@ namespace melvebex
         #endregion
 
         #region helpers
+        /// <summary>
+        /// A reader for WAV or MP3 bytes, told apart by their leading bytes.
+        /// </summary>
+        internal static IWaveProvider CreateWaveProvider(byte[] audio)
+        {
+            MemoryStream memoryStream = new MemoryStream(audio);
+            return CustomPronunciationDialog.IdentifyAudioFormat(audio) == AudioFormat.WAV
+                ? (IWaveProvider)new WaveFileReader(memoryStream)
+                : new Mp3FileReader(memoryStream);
+        }
+
         private static void MarkNotRendered(BlockControl blockControl)
         {
             foreach (SubBlockControl subBlockControl in blockControl.StackPanelBlock.Children)
@@ -616,7 +623,10 @@ namespace melvebex
             StopSyncingState(response);
         }
 
-        private static void PostMixPanelEvent(MixPanelRequest mixPanelRequest)
+        /// <summary>
+        /// Fire-and-forget analytics post, as BlockControl does them.
+        /// </summary>
+        internal static void PostMixPanelEvent(MixPanelRequest mixPanelRequest)
         {
             var options = new JsonSerializerOptions(JsonSerializerDefaults.Web);
             var jsonString = JsonSerializer.Serialize(mixPanelRequest, options);

@@ -73,7 +73,7 @@ namespace melvebex.Dialogs
             ListBoxVoices.SelectedItem = Voices.FirstOrDefault(v => v.Voice.VoiceId == voice.VoiceId);
             ComboBoxStyle.SelectedItem = Styles.FirstOrDefault(s => s.Style == style);
 
-            PostMixPanelEvent(new MixPanelHelper().CreateEventForVoiceSelectionStart());
+            TaskPaneControl.PostMixPanelEvent(new MixPanelHelper().CreateEventForVoiceSelectionStart());
         }
 
         private void ShowLanguage(string language)
@@ -114,7 +114,7 @@ namespace melvebex.Dialogs
         {
             if (ListBoxVoices.SelectedItem is VoiceItem item)
             {
-                PostMixPanelEvent(new MixPanelHelper().CreateEventForStyleStart(item.Voice.VoiceName));
+                TaskPaneControl.PostMixPanelEvent(new MixPanelHelper().CreateEventForStyleStart(item.Voice.VoiceName));
             }
         }
 
@@ -122,7 +122,7 @@ namespace melvebex.Dialogs
         {
             if (ComboBoxStyle.IsDropDownOpen && ListBoxVoices.SelectedItem is VoiceItem item && ComboBoxStyle.SelectedItem is StyleItem style)
             {
-                PostMixPanelEvent(new MixPanelHelper().CreateEventForStyleSuccess(item.Voice.VoiceName, style.Style));
+                TaskPaneControl.PostMixPanelEvent(new MixPanelHelper().CreateEventForStyleSuccess(item.Voice.VoiceName, style.Style));
             }
         }
 
@@ -139,15 +139,12 @@ namespace melvebex.Dialogs
                 return;
             }
             byte[] audio = File.ReadAllBytes(samplePath);
-            MemoryStream memoryStream = new MemoryStream(audio);
             WavOutEvent.Stop();
-            WavOutEvent.Init(CustomPronunciationDialog.IdentifyAudioFormat(audio) == AudioFormat.WAV
-                ? (IWaveProvider)new WaveFileReader(memoryStream)
-                : new Mp3FileReader(memoryStream));
+            WavOutEvent.Init(TaskPaneControl.CreateWaveProvider(audio));
             WavOutEvent.Play();
 
             int index = Voices.IndexOf(item);
-            PostMixPanelEvent(new MixPanelHelper().CreateEventForVoiceTry(item.Voice, (ComboBoxStyle.SelectedItem as StyleItem)?.Style ?? "", index, 0));
+            TaskPaneControl.PostMixPanelEvent(new MixPanelHelper().CreateEventForVoiceTry(item.Voice, (ComboBoxStyle.SelectedItem as StyleItem)?.Style ?? "", index, 0));
         }
 
         private void ButtonChoose_Click(object sender, RoutedEventArgs e)
@@ -155,7 +152,7 @@ namespace melvebex.Dialogs
             VoiceItem item = (VoiceItem)ListBoxVoices.SelectedItem;
             SelectedVoice = item.Voice;
             SelectedStyle = (ComboBoxStyle.SelectedItem as StyleItem)?.Style ?? "";
-            PostMixPanelEvent(new MixPanelHelper().CreateEventForVoiceSelectionSuccess(StringConstants.MPE_ENTRY_POINT_BLOCK, SelectedVoice, SelectedStyle, Voices.IndexOf(item), 0));
+            TaskPaneControl.PostMixPanelEvent(new MixPanelHelper().CreateEventForVoiceSelectionSuccess(StringConstants.MPE_ENTRY_POINT_BLOCK, SelectedVoice, SelectedStyle, Voices.IndexOf(item), 0));
             CloseWindow(true);
         }
 
@@ -178,13 +175,6 @@ namespace melvebex.Dialogs
             WavOutEvent.Dispose();
             DialogResult = dialogResult;
             Close();
-        }
-
-        private static void PostMixPanelEvent(MixPanelRequest mixPanelRequest)
-        {
-            var options = new JsonSerializerOptions(JsonSerializerDefaults.Web);
-            var jsonString = JsonSerializer.Serialize(mixPanelRequest, options);
-            _ = Task.Run(() => APIHelper.PostMixPanelEventsAsync(jsonString));
         }
     }
 }

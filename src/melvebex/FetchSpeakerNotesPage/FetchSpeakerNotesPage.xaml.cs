@@ -87,9 +87,7 @@ namespace melvebex.FetchSpeakerNotesPage
                 CommonCode.HandleHttpErrors(response);
             }
 
-            MixPanelRequest mixPanelRequest = new MixPanelHelper().CreateEventForFetchSpeakerNotes(globals.FetchSpeakerNotes ? "Yes" : "No", StringConstants.MPE_ENTRY_POINT_NEW_FILE);
-            string jsonString = JsonSerializer.Serialize(mixPanelRequest, options);
-            _ = Task.Run(() => APIHelper.PostMixPanelEventsAsync(jsonString));
+            TaskPaneControl.PostMixPanelEvent(new MixPanelHelper().CreateEventForFetchSpeakerNotes(globals.FetchSpeakerNotes ? "Yes" : "No", StringConstants.MPE_ENTRY_POINT_NEW_FILE));
 
             globals.NewProject = false;
             globals.TaskPaneControl.Reset();

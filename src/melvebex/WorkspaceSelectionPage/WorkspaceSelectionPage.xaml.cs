@@ -34,7 +34,7 @@ namespace melvebex.WorkspaceSelectionPage
         {
             Soldevik.Globals.LOG_FUNCTION();
             CurrentContext.Get().NavigationService.RemoveBackEntry();
-            PostMixPanelEvent(new MixPanelHelper().CreateEventForChangeWorkspaceStart(StringConstants.MPE_ENTRY_POINT_LOGIN));
+            TaskPaneControl.PostMixPanelEvent(new MixPanelHelper().CreateEventForChangeWorkspaceStart(StringConstants.MPE_ENTRY_POINT_LOGIN));
 
             HttpResponse response = await APIHelper.GetListOfWorkspacesAsync();
             if (HttpStatusCode.OK == response.StatusCode)
@@ -69,15 +69,8 @@ namespace melvebex.WorkspaceSelectionPage
             WorkspaceDetails workspace = (sender as Button).DataContext as WorkspaceDetails;
             Soldevik.Globals globals = CurrentContext.Get();
             globals.Session.SetWorkspaceId(workspace.WorkspaceId);
-            PostMixPanelEvent(new MixPanelHelper().CreateEventForChangeWorkspaceSuccess(StringConstants.MPE_ENTRY_POINT_LOGIN));
+            TaskPaneControl.PostMixPanelEvent(new MixPanelHelper().CreateEventForChangeWorkspaceSuccess(StringConstants.MPE_ENTRY_POINT_LOGIN));
             globals.NavigationService.NavigateTo(new LoadingPage.LoadingPage());
-        }
-
-        private static void PostMixPanelEvent(MixPanelRequest mixPanelRequest)
-        {
-            var options = new JsonSerializerOptions(JsonSerializerDefaults.Web);
-            var jsonString = JsonSerializer.Serialize(mixPanelRequest, options);
-            _ = Task.Run(() => APIHelper.PostMixPanelEventsAsync(jsonString));
         }
     }
 }

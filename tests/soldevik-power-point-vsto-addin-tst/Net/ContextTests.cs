@@ -1,0 +1,79 @@
+using System.Collections.Generic;
+using System.Linq;
+using Microsoft.Office.Interop.PowerPoint;
+using Xunit;
+
+namespace Soldevik.Tests
+{
+    public class ContextTests
+    {
+        /// <summary>
+        /// A presentation's context as the add-in holds it, with the user's voices loaded.
+        /// </summary>
+        private static Globals Context(Presentation presentation)
+        {
+            CurrentContext.Context.Clear();
+            var voice = new Voice { VoiceId = "v-emma", VoiceName = "Emma", Language = "English", VoiceStyles = new List<string> { "Normal" } };
+            var globals = new Globals
+            {
+                ThisPresentation = presentation,
+                Project = new ProjectV2 { ProjectId = "prj1", Blocks = new List<BlockV2>() },
+                UserVoices = new SimpleUserVoiceResponse { VoiceGroups = new List<VoiceGroup> { new VoiceGroup { Voices = new List<Voice> { voice } } } }
+            };
+            CurrentContext.Add(presentation, globals);
+            return globals;
+        }
+
+        [Fact]
+        public void NewBlocksUseTheFirstVoiceAndTheMapsFollowTheProjectOrder()
+        {
+            var globals = Context(Host.NewPresentation("one", "two"));
+            foreach (Slide slide in globals.ThisPresentation.Slides)
+            {
+                var block = CommonCode.CreateBlock(CommonCode.GetBlockID());
+                block.SubBlocks.Add(CommonCode.CreateSubBlock(CommonCode.GetSubBlockId(), new List<PhraseProperty> { new PhraseProperty { Text = "notes" } }));
+                globals.Project.Blocks.Add(block);
+                slide.Tags.Add("blockId", CommonCode.CreateSlideIdTag(slide.SlideID, block.BlockId));
+            }
+
+            var ids = CommonCode.GetListOfBlockIds();
+            Assert.Equal(2, ids.Distinct().Count());
+            Assert.All(ids, id => Assert.True(id.StartsWith("BLK") && !id.Contains("_")));
+            Assert.Equal("v-emma", globals.Project.Blocks[0].Voice.VoiceId);
+            Assert.True(globals.Project.Blocks[0].SubBlocks[0].NeedsRendering);
+
+            var map = CommonCode.GetAllBlockIdSubBlockIdsMap();
+            Assert.Equal(ids, map.Keys.ToList());
+            var second = globals.Project.Blocks[1];
+            Assert.Equal(second.SubBlocks[0].SubBlockId, CommonCode.GetBlockIddSubBlockIdsMap(second.BlockId)[second.BlockId].Single());
+            Assert.Empty(CommonCode.GetBlockIddSubBlockIdsMap("BLKnone"));
+
+            var tag = globals.ThisPresentation.Slides.FindBySlideID(257).Tags["blockId"];
+            Assert.Equal(("257", second.BlockId), CommonCode.ExtractSlideTags(tag));
+            var name = $"SBL_257_{second.BlockId}_{second.SubBlocks[0].SubBlockId}";
+            Assert.Equal(("257", second.BlockId, second.SubBlocks[0].SubBlockId), CommonCode.ExtractSubBlockControlIds(name));
+        }
+
+        [Fact]
+        public void ASessionReadsAndWritesTheIdsOfTheActivePresentation()
+        {
+            var first = Host.NewPresentation();
+            new CustomDocumentProps(first).UpdateId("SOLDEVIK_WORKSPACE_ID", "ws-first");
+            var session = new SessionManager();
+            Assert.Equal("ws-first", session.WorkspaceId);
+            Assert.Equal("", session.ProjectId);
+            session.SetProjectId("prj-first");
+            Assert.Equal("prj-first", new CustomDocumentProps(first).GetId("SOLDEVIK_PROJECT_ID"));
+
+            var second = melvebex.Globals.ThisAddIn.Application.Presentations.Add();
+            new CustomDocumentProps(second).UpdateId("SOLDEVIK_PROJECT_ID", "prj-second");
+            var other = new SessionManager();
+            Assert.Equal("prj-second", other.ProjectId);
+            Assert.Equal("", other.WorkspaceId);
+
+            session.DeleteProjectId();
+            Assert.Equal("", new CustomDocumentProps(first).GetId("SOLDEVIK_PROJECT_ID"));
+            Assert.Equal("prj-second", new CustomDocumentProps(second).GetId("SOLDEVIK_PROJECT_ID"));
+        }
+    }
+}
