@@ -391,6 +391,7 @@ namespace melvebex.LoadingPage
             // The folder path is the local app data path with "SampleVoices" appended directly, so
             // the returned path must end with a separator.
             string localAppVoiceFolder = WindowsUtility.GetLocalAppDataPath() + "SampleVoices";
+            WindowsUtility.CreateDirectory(localAppVoiceFolder);
             List<Task> downloadTasks = new List<Task>();
             foreach (var voiceGroup in crrContext.UserVoices.VoiceGroups)
             {
