@@ -192,6 +192,13 @@ namespace melvebex.LoadingPage
 
                 crrContext.MPEUserDetails.UID = crrContext.UserState.UserId;
                 crrContext.PronunciationList = new List<Pronunciation>();
+                // The user's own pronunciations: syncing sends the whole list, so it starts from the stored one.
+                var libraryResponse = await APIHelper.PronunciationLibraryAsync();
+                if (HttpStatusCode.OK == libraryResponse.StatusCode)
+                {
+                    var library = JsonSerializer.Deserialize<PronunciationLibraryResponse>(libraryResponse.Content, options);
+                    crrContext.PronunciationList.AddRange(library.PrivateSuggestionsByLanguage?.Values.SelectMany(list => list) ?? Enumerable.Empty<Pronunciation>());
+                }
                 crrContext.NewProject = true;
                 // Used as the project id when the session has none. Asking for it creates the
                 // project on the server, which is why NewProject stays true.
