@@ -111,8 +111,7 @@ namespace melvebex
             var changed = new Dictionary<string, SubBlockProperties>();
             foreach (BlockControl blockControl in StackPanelBlocks.Children.OfType<BlockControl>())
             {
-                (_, string blockId) = CommonCode.ExtractBlockControlIds(blockControl.Name);
-                BlockV2 block = globals.Project.Blocks.Find(b => b.BlockId == blockId);
+                BlockV2 block = GetBlock(blockControl);
                 foreach (SubBlockControl subBlockControl in blockControl.StackPanelBlock.Children)
                 {
                     (_, _, string subBlockId) = CommonCode.ExtractSubBlockControlIds(subBlockControl.Name);
@@ -317,7 +316,7 @@ namespace melvebex
             {
                 Soldevik.Globals globals = CurrentContext.Get();
                 (string slideId, string blockId) = CommonCode.ExtractBlockControlIds(blockControl.Name);
-                BlockV2 block = GetBlock(blockControl);
+                BlockV2 block = globals.Project.Blocks.Find(b => b.BlockId == blockId);
                 string notes = FetchSpeakerNotesPage.FetchSpeakerNotesPage.GetSpeakerNotes(globals.ThisPresentation.Slides.FindBySlideID(int.Parse(slideId)));
 
                 var subBlockProperties = new Dictionary<string, SubBlockProperties>();

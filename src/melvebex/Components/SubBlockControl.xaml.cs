@@ -61,18 +61,20 @@ namespace melvebex.Components
             }
             IsEdited = true;
             MediaState = Soldevik.MediaStateEnum.NOT_RENDERED;
-            if (ParentBlockControl != null)
+            BlockControl blockControl = ParentBlockControl;
+            if (blockControl != null)
             {
-                ParentBlockControl.MediaState = Soldevik.MediaStateEnum.NOT_RENDERED;
+                blockControl.MediaState = Soldevik.MediaStateEnum.NOT_RENDERED;
             }
             UpdatePlaceholder();
         }
 
         private void SubBlockText_GotKeyboardFocus(object sender, KeyboardFocusChangedEventArgs e)
         {
-            if (ParentBlockControl != null)
+            BlockControl blockControl = ParentBlockControl;
+            if (blockControl != null)
             {
-                ParentBlockControl.ActiveSubBlock = CommonCode.ExtractSubBlockControlIds(Name).subBlockId;
+                blockControl.ActiveSubBlock = CommonCode.ExtractSubBlockControlIds(Name).subBlockId;
             }
         }
 
