@@ -357,7 +357,9 @@ class Handler(BaseHTTPRequestHandler):
                 continue
             render["polls"] += 1
             status = ["QUEUED", "PROCESSING"][render["polls"] - 1] if render["polls"] < 3 else ("FAILED" if render["failure"] else "DONE")
-            entry = {"subBlockId": sub_block_id, "paraType": "TEXT", "renderStatus": status, "renderVersion": render["version"],
+            # Until the render settles, the sub-block still carries its previous version.
+            version = render["version"] if render["polls"] >= 3 else project["subBlocks"].get(sub_block_id, {}).get("renderVersion", 0)
+            entry = {"subBlockId": sub_block_id, "paraType": "TEXT", "renderStatus": status, "renderVersion": version,
                      "phrasePropertiesList": render["phrases"], "text": text_of(render["phrases"]), "renderExists": False,
                      "renderLength": 0, "rtf": 0.1, "synthesisTimeInSeconds": 1}
             if status == "FAILED":

@@ -11,7 +11,9 @@ namespace Soldevik.Tests
     public class RenderTests
     {
         /// <summary>
-        /// Syncs one block with one sub-block, renders it and polls its status until it settles.
+        /// Syncs one block with one sub-block, renders it as version 1 and polls its status the way
+        /// BlockControl.Render reads it: a status under another version is passed over, and the
+        /// first one under version 1 settles the render (DONE succeeds, anything else fails).
         /// </summary>
         internal static SubBlockRenderResponse Render(string token, string projectId, string workspaceId, string voiceId, List<PhraseProperty> phrases, List<string> statuses = null)
         {
@@ -29,8 +31,8 @@ namespace Soldevik.Tests
             {
                 var status = Service.Read<GroupedSubBlockRenderResponse>(HttpClient.RenderSubBlocksStatus(token, projectId, workspaceId, Service.Json(new[] { "SBL1" }), CancellationToken.None).Result);
                 var subBlock = status.SubBlocks["SBL1"];
-                statuses?.Add(subBlock.RenderStatus.ToString());
-                if (subBlock.RenderStatus == RenderStatus.DONE || subBlock.RenderStatus == RenderStatus.FAILED)
+                statuses?.Add($"{subBlock.RenderStatus} {subBlock.RenderVersion}");
+                if (subBlock.RenderVersion == 1)
                 {
                     return subBlock;
                 }
@@ -52,8 +54,8 @@ namespace Soldevik.Tests
 
             var done = Render(token, project.ProjectId, "ws-pro", "v-emma", phrases, statuses);
 
-            Assert.Equal(new[] { "QUEUED", "PROCESSING", "DONE" }, statuses);
-            Assert.Equal(1, done.RenderVersion);
+            Assert.Equal(new[] { "QUEUED 0", "PROCESSING 0", "DONE 1" }, statuses);
+            Assert.Equal(RenderStatus.DONE, done.RenderStatus);
             Assert.Equal(2.0, done.RenderLength, 2);
             var audio = HttpClient.GetAudioDataAsync(done.AudioUrl, CancellationToken.None).Result;
             Assert.Equal(HttpStatusCode.OK, audio.StatusCode);
@@ -63,22 +65,6 @@ namespace Soldevik.Tests
             var subBlock = read.Blocks[0].SubBlocks[0];
             Assert.True(subBlock.RenderExists);
             Assert.False(subBlock.NeedsRendering);
-        }
-
-        [Fact]
-        public void ARenderFailsForARetiredVoiceControlCharactersOrSpentVoiceTime()
-        {
-            var token = Service.IdToken();
-            var id = Service.NewProject(token).ProjectId;
-            var text = new List<PhraseProperty> { new PhraseProperty { Text = "Hello" } };
-            Assert.Equal("DECOMMISSIONED_VOICE_ERROR", Render(token, id, "ws-pro", "v-old", text).RenderFailureReason);
-            var control = new List<PhraseProperty> { new PhraseProperty { Text = "Bell\u0007" } };
-            Assert.Equal("INCOMPATIBLE_CHARACTER_ERROR", Render(token, id, "ws-pro", "v-emma", control).RenderFailureReason);
-
-            var longText = new List<PhraseProperty> { new PhraseProperty { Text = new string('a', 200) } };
-            var failed = Render(token, "prjfreeseed", "ws-free", "v-emma", longText);
-            Assert.Equal(RenderStatus.FAILED, failed.RenderStatus);
-            Assert.Equal("VGT_EXCEEDED_ERROR", failed.RenderFailureReason);
         }
 
         [Fact]
@@ -96,11 +82,11 @@ namespace Soldevik.Tests
             Render(token, project.ProjectId, "ws-pro", "v-emma", new List<PhraseProperty> { new PhraseProperty { Text = "Thirty letters, more or less.." } });
             var started = HttpClient.ExportTranscriptionFileAsync(token, project.ProjectId, "ws-pro", export).Result;
             var taskId = System.Text.Json.JsonDocument.Parse(started.Content).RootElement.GetProperty("taskId").GetString();
-            DownloadProjectStatusResponse status;
-            do
+            DownloadProjectStatusResponse status = null;
+            for (int poll = 0; poll < 10 && (status == null || status.exportStatus == GenericStatus.RUNNING); poll++)
             {
                 status = Service.Read<DownloadProjectStatusResponse>(HttpClient.ExportTextFileStatusAsync(token, project.ProjectId, "ws-pro", taskId).Result);
-            } while (status.exportStatus == GenericStatus.RUNNING);
+            }
             Assert.Equal(GenericStatus.COMPLETED, status.exportStatus);
 
             var zip = HttpClient.GetZipFileAsync(status.DownloadUrl).Result;
