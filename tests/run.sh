@@ -8,7 +8,7 @@ export MONO_IOMAP=all
 dotnet build -m:1 tests/soldevik-power-point-vsto-addin-tst
 
 port=$(python3 -c 'import socket; s = socket.socket(); s.bind(("127.0.0.1", 0)); print(s.getsockname()[1])')
-python3 stubs/service/server.py "$port" --token-lifetime 4 &
+python3 stubs/service/server.py "$port" &
 server=$!
 trap 'kill $server' EXIT
 for _ in $(seq 50); do

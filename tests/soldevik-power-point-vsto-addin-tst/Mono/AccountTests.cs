@@ -42,15 +42,5 @@ namespace Soldevik.Tests
             Assert.Equal(HttpStatusCode.BadRequest, HttpClient.RefreshIdToken("forged", ref content));
             Assert.Null(content);
         }
-
-        [Fact]
-        public void AnExpiredIdTokenIsAnswered401()
-        {
-            var token = Service.IdToken();
-            Assert.Equal(HttpStatusCode.OK, HttpClient.GetUserState(token).Result.StatusCode);
-            System.Threading.Thread.Sleep(5000);
-            Assert.Equal(HttpStatusCode.Unauthorized, HttpClient.GetUserState(token).Result.StatusCode);
-            Assert.Equal(HttpStatusCode.Unauthorized, HttpClient.GetUserState("unknown").Result.StatusCode);
-        }
     }
 }

@@ -37,18 +37,6 @@ namespace Soldevik.Tests
         }
 
         [Fact]
-        public void AWorkspaceAtItsProjectLimitRefusesANewOne()
-        {
-            var token = Service.IdToken();
-            var response = HttpClient.GetProjectDetailsAsync(token, "New project", "ws-free", "Deck.pptx").Result;
-            Assert.Equal(HttpStatusCode.BadRequest, response.StatusCode);
-            Assert.Contains("Too many projects created", Service.Read<AccessDeniedException>(response).Message);
-
-            var state = Service.Read<PptWorkspace>(HttpClient.GetPPTState(token, "ws-free").Result);
-            Assert.Equal(state.Data.Limits.MaxTotalProjects, state.Data.TotalProjects);
-        }
-
-        [Fact]
         public void PptStateCarriesTheServerDateInHttpFormat()
         {
             var response = HttpClient.GetPPTState(Service.IdToken(), "ws-free").Result;

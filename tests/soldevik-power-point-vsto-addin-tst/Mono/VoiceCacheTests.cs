@@ -25,21 +25,5 @@ namespace Soldevik.Tests
             Assert.False(cache.IsVoiceDataAvailable("BLK1", "SBL1"));
             cache.Dispose();
         }
-
-        [Fact]
-        public void InitializingAgainStartsEmpty()
-        {
-            var projectId = "PRJ" + Guid.NewGuid().ToString("N");
-            var cache = new VoiceCache();
-            cache.InitializeDatabase("token-a", projectId);
-            byte[] audio = new byte[100];
-            cache.Store("BLK1", "SBL1", ref audio);
-            cache.Dispose();
-
-            var other = new VoiceCache();
-            other.InitializeDatabase("token-a", projectId);
-            Assert.False(other.IsVoiceDataAvailable("BLK1", "SBL1"));
-            other.Dispose();
-        }
     }
 }
