@@ -14,16 +14,11 @@ namespace Microsoft.Office.Core
 
     public enum MsoDocProperties
     {
-        msoPropertyTypeNumber = 1,
-        msoPropertyTypeBoolean = 2,
-        msoPropertyTypeDate = 3,
-        msoPropertyTypeString = 4,
-        msoPropertyTypeFloat = 5
+        msoPropertyTypeString = 4
     }
 
     public enum RibbonControlSize
     {
-        RibbonControlSizeRegular = 0,
         RibbonControlSizeLarge = 1
     }
 
@@ -78,7 +73,7 @@ namespace Microsoft.Office.Core
 
         public string Name { get; }
 
-        public object Value { get; set; }
+        public object Value { get; }
 
         public void Delete() => owner.Remove(this);
     }

@@ -12,9 +12,7 @@ namespace Microsoft.Office.Interop.PowerPoint
 
     public enum PpSlideLayout
     {
-        ppLayoutTitle = 1,
-        ppLayoutText = 2,
-        ppLayoutBlank = 12
+        ppLayoutText = 2
     }
 
     /// <summary>
@@ -41,8 +39,6 @@ namespace Microsoft.Office.Interop.PowerPoint
         internal void RaiseAfterNewPresentation(Presentation presentation) => AfterNewPresentation?.Invoke(presentation);
 
         internal void RaisePresentationOpen(Presentation presentation) => PresentationOpen?.Invoke(presentation);
-
-        internal void RaisePresentationClose(Presentation presentation) => PresentationClose?.Invoke(presentation);
     }
 
     public class Presentations : IEnumerable
@@ -82,25 +78,13 @@ namespace Microsoft.Office.Interop.PowerPoint
             return presentation;
         }
 
-        internal void Remove(Presentation presentation)
-        {
-            items.Remove(presentation);
-            if (application.ActivePresentation == presentation)
-            {
-                application.ActivePresentation = items.LastOrDefault();
-            }
-        }
-
         public IEnumerator GetEnumerator() => items.ToList().GetEnumerator();
     }
 
     public class Presentation
     {
-        private readonly Application application;
-
         internal Presentation(Application application, string name)
         {
-            this.application = application;
             Name = name;
             Slides = new Slides();
             CustomDocumentProperties = new Core.DocumentProperties();
@@ -117,16 +101,6 @@ namespace Microsoft.Office.Interop.PowerPoint
         public object CustomDocumentProperties { get; }
 
         public DocumentWindows Windows { get; }
-
-        /// <summary>
-        /// PresentationClose is raised while the presentation is still open, as PowerPoint does.
-        /// </summary>
-        public void Close()
-        {
-            application.RaisePresentationClose(this);
-            application.Presentations.Remove(this);
-            Windows[1].CloseHostWindow();
-        }
     }
 
     public class DocumentWindows
@@ -179,12 +153,6 @@ namespace Microsoft.Office.Interop.PowerPoint
                 }
                 return hostWindow;
             }
-        }
-
-        internal void CloseHostWindow()
-        {
-            hostWindow?.Close();
-            hostWindow = null;
         }
     }
 }

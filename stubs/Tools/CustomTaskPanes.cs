@@ -63,20 +63,19 @@ namespace Microsoft.Office.Tools
 
     public class CustomTaskPane
     {
+        private readonly object window;
         private bool visible;
 
         internal CustomTaskPane(UserControl control, string title, object window)
         {
             Control = control;
             Title = title;
-            Window = window;
+            this.window = window;
         }
 
         public UserControl Control { get; }
 
         public string Title { get; }
-
-        public object Window { get; }
 
         /// <summary>
         /// Showing the pane docks its control on the right of the window's host frame and shows
@@ -92,7 +91,7 @@ namespace Microsoft.Office.Tools
                     return;
                 }
                 visible = value;
-                if (Window is Interop.PowerPoint.DocumentWindow documentWindow)
+                if (window is Interop.PowerPoint.DocumentWindow documentWindow)
                 {
                     var host = documentWindow.HostWindow;
                     Control.Dock = DockStyle.Right;

@@ -16,17 +16,10 @@ namespace Microsoft.Office.Tools.Ribbon
 
     public class RibbonControlEventArgs : EventArgs
     {
-        public RibbonControlEventArgs(RibbonControl control)
-        {
-            Control = control;
-        }
-
-        public RibbonControl Control { get; }
     }
 
     public enum RibbonControlIdType
     {
-        Custom,
         Office
     }
 
@@ -97,7 +90,7 @@ namespace Microsoft.Office.Tools.Ribbon
         /// <summary>
         /// Host side: the user clicks the button.
         /// </summary>
-        public void PerformClick() => Click?.Invoke(this, new RibbonControlEventArgs(this));
+        public void PerformClick() => Click?.Invoke(this, new RibbonControlEventArgs());
     }
 
     /// <summary>
