@@ -1,3 +1,4 @@
+using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 
@@ -8,6 +9,13 @@ namespace melvebex.Components
     /// </summary>
     public partial class CircularLoader : UserControl
     {
+        /// <summary>
+        /// A dependency property, so XAML can set it with a DynamicResource.
+        /// </summary>
+        public static readonly DependencyProperty SpinnerColorProperty = DependencyProperty.Register(
+            nameof(SpinnerColor), typeof(Brush), typeof(CircularLoader),
+            new PropertyMetadata(Brushes.Gray, (d, e) => ((CircularLoader)d).Spinner.Stroke = (Brush)e.NewValue));
+
         public CircularLoader()
         {
             InitializeComponent();
@@ -15,8 +23,8 @@ namespace melvebex.Components
 
         public Brush SpinnerColor
         {
-            get => Spinner.Stroke;
-            set => Spinner.Stroke = value;
+            get => (Brush)GetValue(SpinnerColorProperty);
+            set => SetValue(SpinnerColorProperty, value);
         }
     }
 }

@@ -6,7 +6,9 @@ namespace melvebex.Components
 {
     /// <summary>
     /// A word in a sub-block marked with a pronunciation; Alt is what is spoken (an alternate
-    /// spelling when SayAs, else IPA). Clicking it raises ButtonExistingPronunciationClick.
+    /// spelling when SayAs, else IPA). Clicking it raises ButtonExistingPronunciationClick: on the
+    /// press, marked handled, since the editable RichTextBox around it captures the mouse on the
+    /// press and the release would never reach it.
     /// </summary>
     public partial class PronunciationTextBlock : UserControl
     {
@@ -37,8 +39,9 @@ namespace melvebex.Components
 
         public bool SayAs { get; set; }
 
-        private void Border_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
+        private void Border_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
+            e.Handled = true;
             ButtonExistingPronunciationClick?.Invoke(this, e);
         }
     }
