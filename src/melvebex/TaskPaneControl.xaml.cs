@@ -34,8 +34,6 @@ namespace melvebex
         {
             InitializeComponent();
             Soldevik.Globals.LOG_FUNCTION();
-            WavOutEvent = new WaveOutEvent();
-            WavOutEvent.PlaybackStopped += WavOutEvent_PlaybackStopped;
         }
 
         /// <summary>
@@ -67,11 +65,13 @@ namespace melvebex
 
         public void StartSyncingState()
         {
+            Soldevik.Globals.LOG_FUNCTION();
             Dispatcher.Invoke(() => { StackPanelSyncing.Visibility = Visibility.Visible; });
         }
 
         public void StopSyncingState(HttpResponse httpResponse)
         {
+            Soldevik.Globals.LOG_FUNCTION();
             Dispatcher.Invoke(() => { StackPanelSyncing.Visibility = Visibility.Collapsed; });
             if (HttpStatusCode.OK != httpResponse.StatusCode)
             {
@@ -141,6 +141,7 @@ namespace melvebex
         #region block list
         private BlockControl CreateBlockControl(Soldevik.Globals globals, BlockV2 block)
         {
+            Soldevik.Globals.LOG_FUNCTION();
             PowerPoint.Slide slide = FindSlide(globals, block.BlockId);
             string slideId = slide?.SlideID.ToString() ?? string.Empty;
             BlockControl blockControl = new BlockControl
@@ -210,6 +211,7 @@ namespace melvebex
         #region BlockControl events
         private void BlockControl_GridPreviewMouseLeftButtonUp(object sender, EventArgs e)
         {
+            Soldevik.Globals.LOG_FUNCTION();
             BlockControl blockControl = (BlockControl)sender;
             if (ActiveBlock == blockControl)
             {
@@ -306,7 +308,9 @@ namespace melvebex
         }
 
         /// <summary>
-        /// Replaces the block's sub-blocks with one holding its slide's speaker notes.
+        /// Replaces the block's sub-blocks with one holding its slide's speaker notes. The old
+        /// sub-blocks' audio leaves the slide with them: Add to slide replaces only the clip tagged
+        /// with the new sub-block's id.
         /// </summary>
         private void BlockControl_ButtonFetchSpeakerNotesClick(object sender, EventArgs e)
         {
@@ -317,7 +321,12 @@ namespace melvebex
                 Soldevik.Globals globals = CurrentContext.Get();
                 (string slideId, string blockId) = CommonCode.ExtractBlockControlIds(blockControl.Name);
                 BlockV2 block = globals.Project.Blocks.Find(b => b.BlockId == blockId);
-                string notes = FetchSpeakerNotesPage.FetchSpeakerNotesPage.GetSpeakerNotes(globals.ThisPresentation.Slides.FindBySlideID(int.Parse(slideId)));
+                PowerPoint.Slide slide = globals.ThisPresentation.Slides.FindBySlideID(int.Parse(slideId));
+                string notes = FetchSpeakerNotesPage.FetchSpeakerNotesPage.GetSpeakerNotes(slide);
+                foreach (PowerPoint.Shape shape in slide.Shapes.Cast<PowerPoint.Shape>().Where(sh => block.SubBlocks.Exists(s => s.SubBlockId == sh.Tags["SBL"])).ToList())
+                {
+                    shape.Delete();
+                }
 
                 var subBlockProperties = new Dictionary<string, SubBlockProperties>();
                 block.SubBlocks.ForEach(s => subBlockProperties.Add(s.SubBlockId, CommonCode.DeleteSubBlockProperties()));
@@ -417,6 +426,7 @@ namespace melvebex
         /// </summary>
         private async Task<bool> RenderBlock(BlockControl blockControl)
         {
+            Soldevik.Globals.LOG_FUNCTION();
             Soldevik.Globals globals = CurrentContext.Get();
             BlockV2 block = GetBlock(blockControl);
             await CombineSubBlocks(blockControl, block);
@@ -453,6 +463,7 @@ namespace melvebex
         /// </summary>
         private async Task CombineSubBlocks(BlockControl blockControl, BlockV2 block)
         {
+            Soldevik.Globals.LOG_FUNCTION();
             if (block.SubBlocks.Count < 2)
             {
                 return;
@@ -496,6 +507,7 @@ namespace melvebex
         /// </summary>
         private static async Task<byte[]> GetBlockAudio(BlockV2 block)
         {
+            Soldevik.Globals.LOG_FUNCTION();
             Soldevik.Globals globals = CurrentContext.Get();
             SubBlockV2 subBlock = block.SubBlocks[0];
             byte[] audio = null;
@@ -515,37 +527,58 @@ namespace melvebex
             return audio;
         }
 
+        /// <summary>
+        /// Each playback has its own player: NAudio posts PlaybackStopped later, through the UI
+        /// queue, so a stopped player's event must not touch the playback that followed it.
+        /// </summary>
         private async Task PlayBlock(BlockControl blockControl)
         {
+            Soldevik.Globals.LOG_FUNCTION();
             byte[] audio = await GetBlockAudio(GetBlock(blockControl));
             if (audio == null)
             {
                 return;
             }
             StopPlayback();
+            WavOutEvent = new WaveOutEvent();
+            WavOutEvent.PlaybackStopped += WavOutEvent_PlaybackStopped;
             WavOutEvent.Init(CreateWaveProvider(audio));
             PlayingBlock = blockControl;
             blockControl.MediaState = MediaStateEnum.PLAYING;
             WavOutEvent.Play();
         }
 
+        /// <summary>
+        /// The playing block is RENDERED again at once, not when its player reports the stop.
+        /// </summary>
         private void StopPlayback()
         {
-            if (WavOutEvent.PlaybackState != PlaybackState.Stopped)
+            Soldevik.Globals.LOG_FUNCTION();
+            if (PlayingBlock != null && PlayingBlock.MediaState == MediaStateEnum.PLAYING)
+            {
+                PlayingBlock.MediaState = MediaStateEnum.RENDERED;
+            }
+            PlayingBlock = null;
+            if (WavOutEvent != null && WavOutEvent.PlaybackState != PlaybackState.Stopped)
             {
                 WavOutEvent.Stop();
             }
         }
 
+        /// <summary>
+        /// Only the current player's end (the audio ran out) ends its block's playback; a player
+        /// that StopPlayback already stopped is only disposed.
+        /// </summary>
         private void WavOutEvent_PlaybackStopped(object sender, StoppedEventArgs e)
         {
+            Soldevik.Globals.LOG_FUNCTION();
             Dispatcher.Invoke(() =>
             {
-                if (PlayingBlock != null && PlayingBlock.MediaState == MediaStateEnum.PLAYING)
+                if (sender == WavOutEvent)
                 {
-                    PlayingBlock.MediaState = MediaStateEnum.RENDERED;
+                    StopPlayback();
                 }
-                PlayingBlock = null;
+                ((WaveOutEvent)sender).Dispose();
             });
         }
         #endregion
@@ -616,6 +649,7 @@ namespace melvebex
         /// </summary>
         private async Task Sync(Func<string, Task<HttpResponse>> syncCall, object body)
         {
+            Soldevik.Globals.LOG_FUNCTION();
             var options = new JsonSerializerOptions(JsonSerializerDefaults.Web);
             StartSyncingState();
             HttpResponse response = await syncCall(JsonSerializer.Serialize(body, options));
@@ -637,6 +671,7 @@ namespace melvebex
         /// </summary>
         internal static bool? ShowDialogOverPowerPoint(Window dialog)
         {
+            Soldevik.Globals.LOG_FUNCTION();
             WindowInteropHelper helper = new WindowInteropHelper(dialog)
             {
                 Owner = (IntPtr)Globals.ThisAddIn.Application.ActiveWindow.HWND
@@ -654,6 +689,7 @@ namespace melvebex
         /// </summary>
         private static bool IsPluginBlocked()
         {
+            Soldevik.Globals.LOG_FUNCTION();
             Soldevik.Globals globals = CurrentContext.Get();
             if (globals.PowerPointEnabled || globals.IsFreeTrialOngoing)
             {

@@ -2,11 +2,9 @@ using NAudio.Wave;
 using Soldevik;
 using System;
 using System.Collections.ObjectModel;
-using System.IO;
 using System.Linq;
 using System.Net;
 using System.Text.Json;
-using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Input;
 
@@ -44,6 +42,7 @@ namespace melvebex.Dialogs
         public PronunciationDialog(string voiceId, PhraseProperty phraseProperty)
         {
             InitializeComponent();
+            Soldevik.Globals.LOG_FUNCTION();
             DataContext = this;
             VoiceId = voiceId;
             Word = phraseProperty.Text;
@@ -54,6 +53,7 @@ namespace melvebex.Dialogs
 
         private async void PronunciationDialog_Loaded(object sender, RoutedEventArgs e)
         {
+            Soldevik.Globals.LOG_FUNCTION();
             GridProgressBar.Visibility = Visibility.Visible;
             Options.Add(new PronunciationOption { Alt = Word, Label = "Default", SayAs = true, State = PronunciationStateEnum.DEFAULT_PRONUNCIATION_SELECTED, ActionType = "Default" });
 
@@ -82,6 +82,7 @@ namespace melvebex.Dialogs
         /// </summary>
         private void AddOwnPronunciations()
         {
+            Soldevik.Globals.LOG_FUNCTION();
             foreach (Pronunciation pronunciation in CurrentContext.Get().PronunciationList.Where(p => string.Equals(p.Word, Word, StringComparison.OrdinalIgnoreCase)))
             {
                 Options.Add(new PronunciationOption { Alt = pronunciation.Alternate, Label = pronunciation.SayAs ? "Custom spelling" : "Custom IPA", SayAs = pronunciation.SayAs, State = PronunciationStateEnum.CUSTOM_PRONUNCIATION_SELECTED, ActionType = "Custom" });
@@ -90,6 +91,7 @@ namespace melvebex.Dialogs
 
         private void ListBoxOptions_SelectionChanged(object sender, System.Windows.Controls.SelectionChangedEventArgs e)
         {
+            Soldevik.Globals.LOG_FUNCTION();
             PronunciationOption option = ListBoxOptions.SelectedItem as PronunciationOption;
             ButtonApply.IsEnabled = option != null;
             ButtonEdit.IsEnabled = option?.State == PronunciationStateEnum.CUSTOM_PRONUNCIATION_SELECTED;
@@ -97,6 +99,7 @@ namespace melvebex.Dialogs
 
         private async void ButtonPreview_Click(object sender, RoutedEventArgs e)
         {
+            Soldevik.Globals.LOG_FUNCTION();
             if (!(ListBoxOptions.SelectedItem is PronunciationOption option))
             {
                 return;
@@ -127,6 +130,7 @@ namespace melvebex.Dialogs
 
         private void Play(byte[] audio)
         {
+            Soldevik.Globals.LOG_FUNCTION();
             WavOutEvent.Stop();
             WavOutEvent.Init(TaskPaneControl.CreateWaveProvider(audio));
             WavOutEvent.Play();
@@ -134,21 +138,25 @@ namespace melvebex.Dialogs
 
         private void ButtonCustom_Click(object sender, RoutedEventArgs e)
         {
+            Soldevik.Globals.LOG_FUNCTION();
             OpenCustomPronunciationDialog(PronunciationStateEnum.CREATE_NEW_PRONUNCIATION, null);
         }
 
         private void ButtonEdit_Click(object sender, RoutedEventArgs e)
         {
-            OpenCustomPronunciationDialog(PronunciationStateEnum.UPDATE_CUSTOM_PRONUNCIATION, (ListBoxOptions.SelectedItem as PronunciationOption).Alt);
+            Soldevik.Globals.LOG_FUNCTION();
+            OpenCustomPronunciationDialog(PronunciationStateEnum.UPDATE_CUSTOM_PRONUNCIATION, ListBoxOptions.SelectedItem as PronunciationOption);
         }
 
         /// <summary>
-        /// A custom pronunciation created or edited there is taken as the choice. One applied to
-        /// the whole project has already been marked everywhere, this word included, so the dialog
-        /// closes without a choice of its own.
+        /// A custom pronunciation created or edited there is taken as the choice; an edit starts
+        /// from the option's value, in the spelling or the IPA box. One applied to the whole project
+        /// has already been marked in the plain text everywhere, so for a plain word the dialog
+        /// closes without a choice of its own; a word already marked takes it as the choice.
         /// </summary>
-        private void OpenCustomPronunciationDialog(PronunciationStateEnum state, string existingAlternateWord)
+        private void OpenCustomPronunciationDialog(PronunciationStateEnum state, PronunciationOption existing)
         {
+            Soldevik.Globals.LOG_FUNCTION();
             CustomPronunciationDialog dialog = new CustomPronunciationDialog
             {
                 Owner = this,
@@ -156,7 +164,9 @@ namespace melvebex.Dialogs
                 VoiceId = VoiceId,
                 SubBlockId = SubBlockId,
                 PronunciationState = state,
-                ExistingAlternateWord = existingAlternateWord
+                ExistingAlternateWord = existing?.Alt,
+                Alternate = existing?.SayAs == true ? existing.Alt : null,
+                IPA = existing?.SayAs == false ? existing.Alt : null
             };
             Opacity = 0;
             bool? result = dialog.ShowDialog();
@@ -165,7 +175,7 @@ namespace melvebex.Dialogs
             {
                 return;
             }
-            if (dialog.AppliedToProject)
+            if (dialog.AppliedToProject && ExistingPhrase.Alt == null)
             {
                 CloseWindow(false);
                 return;
@@ -179,6 +189,7 @@ namespace melvebex.Dialogs
 
         private void ButtonDelete_Click(object sender, RoutedEventArgs e)
         {
+            Soldevik.Globals.LOG_FUNCTION();
             PronunciationStateEnum = PronunciationStateEnum.Delete;
             MixpanelActionType = "Default";
             CloseWindow(true);
@@ -186,6 +197,7 @@ namespace melvebex.Dialogs
 
         private void ButtonApply_Click(object sender, RoutedEventArgs e)
         {
+            Soldevik.Globals.LOG_FUNCTION();
             PronunciationOption option = (PronunciationOption)ListBoxOptions.SelectedItem;
             PronunciationStateEnum = option.State;
             SelectedAlt = option.Alt;
@@ -196,6 +208,7 @@ namespace melvebex.Dialogs
 
         private void ButtonCancel_Click(object sender, RoutedEventArgs e)
         {
+            Soldevik.Globals.LOG_FUNCTION();
             CloseWindow(false);
         }
 
@@ -209,6 +222,7 @@ namespace melvebex.Dialogs
 
         private void CloseWindow(bool dialogResult)
         {
+            Soldevik.Globals.LOG_FUNCTION();
             WavOutEvent.Stop();
             WavOutEvent.Dispose();
             DialogResult = dialogResult;
