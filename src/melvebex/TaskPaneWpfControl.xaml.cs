@@ -27,7 +27,7 @@ namespace melvebex
             globals.InitializeNavigationService(MainFrame, nameof(TaskPaneWpfControl));
             globals.InitializeToastMessage(ShowToastMessage);
 
-            // A user still signed in goes on as after a login.
+            // A user still signed in goes on as after a login: a lone id is cleared too.
             if (globals.Manager.VerifyUserAsync())
             {
                 if ((globals.Session.WorkspaceId.Length > 0) && (globals.Session.ProjectId.Length > 0))
@@ -36,6 +36,8 @@ namespace melvebex
                 }
                 else
                 {
+                    globals.Session.WorkspaceId = string.Empty;
+                    globals.Session.ProjectId = string.Empty;
                     globals.NavigationService.NavigateTo(new WorkspaceSelectionPage.WorkspaceSelectionPage());
                 }
             }
@@ -50,6 +52,7 @@ namespace melvebex
         /// </summary>
         private void ShowToastMessage(ToastMessageLoggingStates state, string message)
         {
+            Soldevik.Globals.LOG_FUNCTION();
             Dispatcher.Invoke(() =>
             {
                 TextBlockToast.Text = message;
