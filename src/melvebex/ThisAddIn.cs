@@ -35,6 +35,7 @@ namespace melvebex
         private void ThisAddIn_Startup(object sender, EventArgs e)
         {
             Soldevik.Globals.InitializeLogger();
+            Soldevik.Globals.LOG_FUNCTION();
 
             // PowerPoint runs no WPF application of its own; one is made so that pages, controls
             // and dialogs all find the shared resources through Application.Current.

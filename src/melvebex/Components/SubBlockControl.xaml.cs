@@ -1,6 +1,5 @@
 using melvebex.Dialogs;
 using Soldevik;
-using System.Text.Json;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
@@ -31,6 +30,7 @@ namespace melvebex.Components
 
         private void SubBlockControl_Loaded(object sender, RoutedEventArgs e)
         {
+            Soldevik.Globals.LOG_FUNCTION();
             UpdatePlaceholder();
         }
 
@@ -71,6 +71,7 @@ namespace melvebex.Components
 
         private void SubBlockText_GotKeyboardFocus(object sender, KeyboardFocusChangedEventArgs e)
         {
+            Soldevik.Globals.LOG_FUNCTION();
             BlockControl blockControl = ParentBlockControl;
             if (blockControl != null)
             {
@@ -80,11 +81,13 @@ namespace melvebex.Components
 
         private async void SubBlockText_LostKeyboardFocus(object sender, KeyboardFocusChangedEventArgs e)
         {
+            Soldevik.Globals.LOG_FUNCTION();
             await SyncIfEdited();
         }
 
         private async Task SyncIfEdited()
         {
+            Soldevik.Globals.LOG_FUNCTION();
             if (!IsEdited)
             {
                 return;
@@ -111,6 +114,7 @@ namespace melvebex.Components
         /// </summary>
         private async void MenuItemPronunciation_Click(object sender, RoutedEventArgs e)
         {
+            Soldevik.Globals.LOG_FUNCTION();
             Soldevik.Globals globals = CurrentContext.Get();
             string selection = SubBlockText.Selection.Text;
             if (selection.Trim().Length == 0)

@@ -6,7 +6,6 @@ using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
-using System.Text.Json;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
@@ -61,6 +60,7 @@ namespace melvebex.Dialogs
         public VoiceSelectionDialog(Voice voice, string style)
         {
             InitializeComponent();
+            Soldevik.Globals.LOG_FUNCTION();
             DataContext = this;
             Soldevik.Globals globals = CurrentContext.Get();
             WavOutEvent = new WaveOutEvent();
@@ -78,6 +78,7 @@ namespace melvebex.Dialogs
 
         private void ShowLanguage(string language)
         {
+            Soldevik.Globals.LOG_FUNCTION();
             Soldevik.Globals globals = CurrentContext.Get();
             SelectedLanguage = language;
             Voices.Clear();
@@ -94,12 +95,14 @@ namespace melvebex.Dialogs
 
         private void LanguageContentPopup_ButtonLanguageSelectedClick(object sender, System.EventArgs e)
         {
+            Soldevik.Globals.LOG_FUNCTION();
             PopupLanguage.IsOpen = false;
             ShowLanguage((sender as LanguageContentPopup).SelectedLanguage);
         }
 
         private void ListBoxVoices_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
+            Soldevik.Globals.LOG_FUNCTION();
             Styles.Clear();
             VoiceItem item = ListBoxVoices.SelectedItem as VoiceItem;
             foreach (string style in item?.Voice.VoiceStyles ?? Enumerable.Empty<string>())
@@ -112,6 +115,7 @@ namespace melvebex.Dialogs
 
         private void ComboBoxStyle_DropDownOpened(object sender, System.EventArgs e)
         {
+            Soldevik.Globals.LOG_FUNCTION();
             if (ListBoxVoices.SelectedItem is VoiceItem item)
             {
                 TaskPaneControl.PostMixPanelEvent(new MixPanelHelper().CreateEventForStyleStart(item.Voice.VoiceName));
@@ -120,6 +124,7 @@ namespace melvebex.Dialogs
 
         private void ComboBoxStyle_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
+            Soldevik.Globals.LOG_FUNCTION();
             if (ComboBoxStyle.IsDropDownOpen && ListBoxVoices.SelectedItem is VoiceItem item && ComboBoxStyle.SelectedItem is StyleItem style)
             {
                 TaskPaneControl.PostMixPanelEvent(new MixPanelHelper().CreateEventForStyleSuccess(item.Voice.VoiceName, style.Style));
@@ -131,6 +136,7 @@ namespace melvebex.Dialogs
         /// </summary>
         private void ButtonTry_Click(object sender, RoutedEventArgs e)
         {
+            Soldevik.Globals.LOG_FUNCTION();
             VoiceItem item = (sender as Button).DataContext as VoiceItem;
             string samplePath = $"{WindowsUtility.GetLocalAppDataPath()}SampleVoices\\{item.Voice.Avatar}.mp3";
             if (!File.Exists(samplePath))
@@ -149,6 +155,7 @@ namespace melvebex.Dialogs
 
         private void ButtonChoose_Click(object sender, RoutedEventArgs e)
         {
+            Soldevik.Globals.LOG_FUNCTION();
             VoiceItem item = (VoiceItem)ListBoxVoices.SelectedItem;
             SelectedVoice = item.Voice;
             SelectedStyle = (ComboBoxStyle.SelectedItem as StyleItem)?.Style ?? "";
@@ -158,6 +165,7 @@ namespace melvebex.Dialogs
 
         private void ButtonCancel_Click(object sender, RoutedEventArgs e)
         {
+            Soldevik.Globals.LOG_FUNCTION();
             CloseWindow(false);
         }
 
@@ -171,6 +179,7 @@ namespace melvebex.Dialogs
 
         private void CloseWindow(bool dialogResult)
         {
+            Soldevik.Globals.LOG_FUNCTION();
             WavOutEvent.Stop();
             WavOutEvent.Dispose();
             DialogResult = dialogResult;

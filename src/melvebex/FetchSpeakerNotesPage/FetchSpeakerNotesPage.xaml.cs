@@ -1,6 +1,5 @@
 using Soldevik;
 using System.Collections.Generic;
-using System.Linq;
 using System.Net;
 using System.Text.Json;
 using System.Text.RegularExpressions;
@@ -42,12 +41,14 @@ namespace melvebex.FetchSpeakerNotesPage
         /// </summary>
         internal static string GetSpeakerNotes(PowerPoint.Slide slide)
         {
+            Soldevik.Globals.LOG_FUNCTION();
             string notes = slide.NotesPage.Shapes.Placeholders[2].TextFrame.TextRange.Text;
             return Regex.Replace(notes ?? "", @"\s+", " ").Trim();
         }
 
         private async Task CreateBlocks()
         {
+            Soldevik.Globals.LOG_FUNCTION();
             Soldevik.Globals globals = CurrentContext.Get();
             GridCircularLoader.Visibility = Visibility.Visible;
 

@@ -192,12 +192,17 @@ namespace melvebex.LoadingPage
 
                 crrContext.MPEUserDetails.UID = crrContext.UserState.UserId;
                 crrContext.PronunciationList = new List<Pronunciation>();
-                // The user's own pronunciations: syncing sends the whole list, so it starts from the stored one.
+                // The user's own pronunciations. Syncing sends the whole list, so it starts from
+                // the stored one.
                 var libraryResponse = await APIHelper.PronunciationLibraryAsync();
                 if (HttpStatusCode.OK == libraryResponse.StatusCode)
                 {
-                    var library = JsonSerializer.Deserialize<PronunciationLibraryResponse>(libraryResponse.Content, options);
+                    var library = await Task.Run(() => JsonSerializer.Deserialize<PronunciationLibraryResponse>(libraryResponse.Content, options));
                     crrContext.PronunciationList.AddRange(library.PrivateSuggestionsByLanguage?.Values.SelectMany(list => list) ?? Enumerable.Empty<Pronunciation>());
+                }
+                else
+                {
+                    Log.Error($"PronunciationLibraryAsync expected OK, but returned {libraryResponse.StatusCode}");
                 }
                 crrContext.NewProject = true;
                 // Used as the project id when the session has none. Asking for it creates the
