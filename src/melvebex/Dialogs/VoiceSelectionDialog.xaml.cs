@@ -59,9 +59,9 @@ namespace melvebex.Dialogs
 
         public VoiceSelectionDialog(Voice voice, string style)
         {
+            DataContext = this;
             InitializeComponent();
             Soldevik.Globals.LOG_FUNCTION();
-            DataContext = this;
             Soldevik.Globals globals = CurrentContext.Get();
             WavOutEvent = new WaveOutEvent();
 
