@@ -43,9 +43,9 @@ namespace Soldevik
             if (Context.Count > 0)
             {
                 Globals globals = null;
-                // Repeats the lookup on the last window's UI dispatcher, using the active
-                // presentation read from that thread.
-                Context.Last().Value.Dispatcher.Invoke(() => { globals = Get(melvebex.Globals.ThisAddIn.Application.ActivePresentation); });
+                // Looks up the active presentation once more, read on the last window's UI
+                // dispatcher.
+                Context.Last().Value.Dispatcher.Invoke(() => { Context.TryGetValue(melvebex.Globals.ThisAddIn.Application.ActivePresentation, out globals); });
                 if (globals != null)
                 {
                     return globals;

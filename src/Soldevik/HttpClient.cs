@@ -219,7 +219,8 @@ namespace Soldevik
             SetSecurityProtocol();
 
             //API Request
-            var request = new RestRequest($"/Prod/v2/pronunciation/suggest/{voiceId}?word={word}", Method.Get);
+            var request = new RestRequest($"/Prod/v2/pronunciation/suggest/{voiceId}", Method.Get);
+            request.AddQueryParameter("word", word);
             request.AddHeader("Origin", "WINDOWS_PLUGIN");
             request.AddHeader("idToken", idToken ?? "");
             request.AddHeader("workspaceId", workspaceId ?? "");

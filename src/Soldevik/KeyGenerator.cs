@@ -1,4 +1,4 @@
-using System.Text;
+using System.Security.Cryptography;
 
 namespace Soldevik
 {
@@ -14,12 +14,15 @@ namespace Soldevik
         }
 
         /// <summary>
-        /// The key is the raw UTF-8 bytes of password. AES accepts it only if that comes to 16, 24
-        /// or 32 bytes, for example a 16-character ASCII string.
+        /// Derives a 16-byte key from password with PBKDF2 (SHA-256) and a random salt, so each
+        /// call gives a new key; the caller keeps it for as long as it reads what it wrote.
         /// </summary>
         public static byte[] CreateKey(string password)
         {
-            return Encoding.UTF8.GetBytes(password);
+            using (var pbkdf2 = new Rfc2898DeriveBytes(password, 16, 100000, HashAlgorithmName.SHA256))
+            {
+                return pbkdf2.GetBytes(16);
+            }
         }
     }
 }

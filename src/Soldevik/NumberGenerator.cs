@@ -13,7 +13,7 @@ namespace Soldevik
             var localCounter = counter++;
             if (localCounter == 9 || minTimestamp == 0)
             {
-                counter = 0;
+                counter = (localCounter + 1) % 10;
                 var timestamp = DateTimeOffset.Now.ToUnixTimeMilliseconds();
                 if (timestamp <= minTimestamp)
                 {

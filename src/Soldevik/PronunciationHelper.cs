@@ -170,9 +170,9 @@ namespace Soldevik
         /// <returns>True if the text contains spaces; otherwise, false.</returns>
         public static bool CheckIfWordContainsSpaceInBetween(String text)
         {
-            // True only for an inner space: "a b" returns true, while " ab" and "ab " return
-            // false.
-            return text.Contains(' ') && !text.StartsWith(" ") && !text.EndsWith(" ");
+            // True only for an inner space: "a b" and " a b" return true, while " ab" and "ab "
+            // return false.
+            return text.Trim().Contains(' ');
         }
 
         /// <summary>

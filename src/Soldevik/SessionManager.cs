@@ -152,7 +152,7 @@ namespace Soldevik
             var statusCode = HttpClient.RefreshIdToken(Token.RefreshToken, ref response);
             if (HttpStatusCode.OK == statusCode)
             {
-                var jsonDoc = JsonDocument.Parse(response);
+                using var jsonDoc = JsonDocument.Parse(response);
                 Token.IdToken = jsonDoc.RootElement.GetProperty("id_token").GetString();
                 Serilog.Log.Information("Refresh successful, caching IdToken");
                 Cache.Store(new CacheData(Token.IdToken, Token.RefreshToken));

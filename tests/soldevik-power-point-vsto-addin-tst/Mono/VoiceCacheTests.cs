@@ -1,4 +1,5 @@
 using System;
+using System.Text;
 using Xunit;
 
 namespace Soldevik.Tests
@@ -24,6 +25,10 @@ namespace Soldevik.Tests
             cache.Delete("BLK1", "SBL1");
             Assert.False(cache.IsVoiceDataAvailable("BLK1", "SBL1"));
             cache.Dispose();
+
+            // The key is derived from the hashed token, not its bytes as they stand.
+            var hash = KeyGenerator.GenerateKeyHash("refresh-token");
+            Assert.NotEqual(Encoding.UTF8.GetBytes(hash), KeyGenerator.CreateKey(hash));
         }
     }
 }

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using Microsoft.Office.Interop.PowerPoint;
 using Xunit;
 
@@ -20,6 +21,9 @@ namespace Soldevik.Tests
                 Project = new ProjectV2 { ProjectId = "prj1", Blocks = new List<BlockV2>() },
                 UserVoices = new SimpleUserVoiceResponse { VoiceGroups = new List<VoiceGroup> { new VoiceGroup { Voices = new List<Voice> { voice } } } }
             };
+            // The window's UI dispatcher, the test-only one that runs a callback at once.
+            var dispatcher = typeof(Globals).GetProperty("Dispatcher");
+            dispatcher.SetValue(globals, System.Activator.CreateInstance(dispatcher.PropertyType));
             CurrentContext.Add(presentation, globals);
             return globals;
         }
@@ -27,6 +31,9 @@ namespace Soldevik.Tests
         [Fact]
         public void NewBlocksUseTheFirstVoiceAndTheMapsFollowTheProjectOrder()
         {
+            // As at startup: the generator has made no id yet.
+            typeof(NumberGenerator).GetField("counter", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 0);
+            typeof(NumberGenerator).GetField("minTimestamp", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 0L);
             var globals = Context(Host.NewPresentation("one", "two"));
             foreach (Slide slide in globals.ThisPresentation.Slides)
             {
@@ -47,11 +54,17 @@ namespace Soldevik.Tests
             var second = globals.Project.Blocks[1];
             Assert.Equal(second.SubBlocks[0].SubBlockId, CommonCode.GetBlockIddSubBlockIdsMap(second.BlockId)[second.BlockId].Single());
             Assert.Empty(CommonCode.GetBlockIddSubBlockIdsMap("BLKnone"));
+            // Timestamp and counter alone keep every id apart, before the random letters.
+            Assert.Equal(4, map.SelectMany(entry => entry.Value.Prepend(entry.Key)).Select(id => id.Substring(3, 15)).Distinct().Count());
 
             var tag = globals.ThisPresentation.Slides.FindBySlideID(257).Tags["blockId"];
             Assert.Equal(("257", second.BlockId), CommonCode.ExtractSlideTags(tag));
             var name = $"SBL_257_{second.BlockId}_{second.SubBlocks[0].SubBlockId}";
             Assert.Equal(("257", second.BlockId, second.SubBlocks[0].SubBlockId), CommonCode.ExtractSubBlockControlIds(name));
+
+            // A presentation the add-in holds no context for gets none.
+            melvebex.Globals.ThisAddIn.Application.Presentations.Add();
+            Assert.Null(CurrentContext.Get());
         }
 
         [Fact]
