@@ -520,10 +520,20 @@ namespace melvebex.Components
                 if (System.Net.HttpStatusCode.OK == renderSubBlocksHttpResponse.StatusCode)
                 {
                     Soldevik.CommonBaseResponse logResponse = JsonSerializer.Deserialize<Soldevik.CommonBaseResponse>(renderSubBlocksHttpResponse.Content, options);
-                    // A non-success response code ends the call without polling. Return inside try
+                    // A non-success response code fails the call without polling. Return inside try
                     // still runs finally, which releases the token source.
                     if (logResponse.ResponseCode != Soldevik.ResponseCode.SUCCESS)
                     {
+                        Soldevik.CommonCode.HandleHttpErrors(renderSubBlocksHttpResponse);
+                        renderSuccess = false;
+                        this.Dispatcher.Invoke(() =>
+                        {
+                            foreach (SubBlockControl subBlockControl in StackPanelBlock.Children)
+                            {
+                                subBlockControl.MediaState = Soldevik.MediaStateEnum.NOT_RENDERED;
+                            }
+                            this.MediaState = Soldevik.MediaStateEnum.NOT_RENDERED;
+                        });
                         return renderSuccess;
                     }
 
@@ -659,7 +669,6 @@ namespace melvebex.Components
                         foreach (SubBlockControl subBlockControl in StackPanelBlock.Children)
                         {
                             subBlockControl.MediaState = Soldevik.MediaStateEnum.NOT_RENDERED;
-                            break;
                         }
                         this.MediaState = Soldevik.MediaStateEnum.NOT_RENDERED;
                     });

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Text.RegularExpressions;
 using System.Windows;
 using System.Windows.Controls;
@@ -70,9 +71,9 @@ namespace melvebex.Components
                 string pauseString;
                 double pauseValue;
 
-                // Parsing uses the current culture, so a comma-decimal locale reads "1.5"
-                // differently than "1,5".
-                if (!double.TryParse(TextBoxPauseValue.Text, out double parsed))
+                // The box takes only '.' as the decimal separator, so the value is read and
+                // written in the invariant culture whatever the user's locale.
+                if (!double.TryParse(TextBoxPauseValue.Text, NumberStyles.Float, CultureInfo.InvariantCulture, out double parsed))
                 {
                     PopupPauseValueTooltip.IsOpen = true;
                     return;
@@ -83,8 +84,8 @@ namespace melvebex.Components
                 // The range check uses the value re-read from the formatted text, so it tests the
                 // same number that goes into the marker: 4.996 rounds to 5.00 and passes, 5.004
                 // also becomes 5.00.
-                pauseString = rounded.ToString("0.00");
-                pauseValue = double.Parse(pauseString);
+                pauseString = rounded.ToString("0.00", CultureInfo.InvariantCulture);
+                pauseValue = double.Parse(pauseString, CultureInfo.InvariantCulture);
 
                 if (pauseValue < 0 || pauseValue > 5)
                 {

@@ -94,7 +94,7 @@ namespace melvebex.Dialogs
         public bool AppliedToProject { get; set; }
 
         private CancellationTokenSource CTS { get; set; }
-        private Dictionary<string, byte[]> PronunciationAudio { get; set; }
+        private Dictionary<(string, bool), byte[]> PronunciationAudio { get; set; }
         private WaveOutEvent WavOutEvent { get; set; }
 
         public CustomPronunciationDialog()
@@ -103,13 +103,14 @@ namespace melvebex.Dialogs
             // The XAML bindings for DefaultWord, IPA, Alternate and ApplyButtonEnabled resolve
             // against this window.
             DataContext = this;
-            PronunciationAudio = new Dictionary<string, byte[]>();
+            PronunciationAudio = new Dictionary<(string, bool), byte[]>();
             AppliedToProject = false;
 
-            // One player serves every preview for the dialog's lifetime; PlaybackStopped puts the
-            // preview icon back to its idle state.
+            // One player serves every preview for the dialog's lifetime and is released when it
+            // closes; PlaybackStopped puts the preview icon back to its idle state.
             WavOutEvent = new WaveOutEvent();
             WavOutEvent.PlaybackStopped += WavOutEvent_PlaybackStopped;
+            Closed += (sender, e) => WavOutEvent.Dispose();
 
             Loaded += CustomPronunciationDialog_Loaded;
         }
@@ -203,6 +204,8 @@ namespace melvebex.Dialogs
 
             if (shouldSync)
             {
+                // The overlay blocks a second click while the sync is awaited.
+                GridProgressBar.Visibility = Visibility.Visible;
                 var options = new JsonSerializerOptions(JsonSerializerDefaults.Web);
                 // The whole list is sent, not just the changed entry.
                 string jsonString = JsonSerializer.Serialize(globals.PronunciationList, options);
@@ -239,8 +242,10 @@ namespace melvebex.Dialogs
                 CTS.Cancel();
             }
 
+            // A window already closed, by Escape or Back while a sync was awaited, is left as it
+            // closed.
             Window window = Window.GetWindow(this);
-            if (window != null)
+            if (window != null && window.IsVisible)
             {
                 // Setting DialogResult requires the window to have been shown with ShowDialog.
                 window.DialogResult = dialogResult;
@@ -289,8 +294,8 @@ namespace melvebex.Dialogs
 
         /// <summary>
         /// The button's Tag holds the state. Null means idle, RENDERING means a request is pending,
-        /// PLAYING means audio is playing. Audio is cached by alternate text, so previewing the
-        /// same text again plays from memory.
+        /// PLAYING means audio is playing. Audio is cached by alternate text and mode, so previewing
+        /// the same text as the same kind again plays from memory.
         /// </summary>
         private async void ButtonPreview_Click(object sender, RoutedEventArgs e)
         {
@@ -306,10 +311,10 @@ namespace melvebex.Dialogs
             // extra clicks are ignored.
             if (ButtonPreview.Tag == null)
             {
-                if (PronunciationAudio.ContainsKey(alternate))
+                if (PronunciationAudio.ContainsKey((alternate, SayAs)))
                 {
                     UpdateButtonPreviewIcon(MediaStateEnum.PLAYING);
-                    PlayAudioAsync(PronunciationAudio[alternate]);
+                    PlayAudioAsync(PronunciationAudio[(alternate, SayAs)]);
                 }
                 else
                 {
@@ -343,7 +348,7 @@ namespace melvebex.Dialogs
                                     UpdateButtonPreviewIcon(MediaStateEnum.RENDERED);
                                     if (httpResponse.StatusCode == HttpStatusCode.OK)
                                     {
-                                        PronunciationAudio.Add(alternate, httpResponse.RawBytes);
+                                        PronunciationAudio.Add((alternate, SayAs), httpResponse.RawBytes);
                                         MixPanelHelper mixPanelHelper = new MixPanelHelper();
                                         MixPanelRequest mixPanelRequest = mixPanelHelper.CreateEventForCustomPronunciationPreview(SayAs ? "Alternate Spelling" : "IPA");
                                         jsonString = JsonSerializer.Serialize(mixPanelRequest, options);
@@ -351,6 +356,14 @@ namespace melvebex.Dialogs
                                     }
                                 }
                             }
+                            else
+                            {
+                                UpdateButtonPreviewIcon(MediaStateEnum.RENDERED);
+                            }
+                        }
+                        else
+                        {
+                            UpdateButtonPreviewIcon(MediaStateEnum.RENDERED);
                         }
                     }
                     catch (OperationCanceledException ex)
@@ -376,7 +389,7 @@ namespace melvebex.Dialogs
                 else if ((MediaStateEnum)ButtonPreview.Tag == MediaStateEnum.RENDERED)
                 {
                     UpdateButtonPreviewIcon(MediaStateEnum.PLAYING);
-                    PlayAudioAsync(PronunciationAudio[alternate]);
+                    PlayAudioAsync(PronunciationAudio[(alternate, SayAs)]);
                 }
             }
         }

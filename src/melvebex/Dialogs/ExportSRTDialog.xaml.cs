@@ -67,7 +67,8 @@ namespace melvebex.Dialogs
             HttpResponse response = await APIHelper.ExportTranscriptionFileAsync(jsonString);
             if (response.StatusCode == HttpStatusCode.OK)
             {
-                JsonElement jsonElement = JsonDocument.Parse(response.Content).RootElement;
+                using var jsonDocument = JsonDocument.Parse(response.Content);
+                JsonElement jsonElement = jsonDocument.RootElement;
                 if (jsonElement.TryGetProperty("taskId", out var propertyTaskId) && propertyTaskId.ValueKind == JsonValueKind.String)
                 {
                     string taskId = propertyTaskId.GetString();

@@ -126,6 +126,10 @@ namespace melvebex.LoadingPage
                             }
                         });
                     }
+                    else
+                    {
+                        CommonCode.HandleHttpErrors(response);
+                    }
                 }
                 else if (ResponseCode.PROJECT_NOT_FOUND == response.ResponseCode)
                 {
@@ -405,6 +409,7 @@ namespace melvebex.LoadingPage
             string localAppVoiceFolder = WindowsUtility.GetLocalAppDataPath() + "SampleVoices";
             WindowsUtility.CreateDirectory(localAppVoiceFolder);
             List<Task> downloadTasks = new List<Task>();
+            HashSet<string> queuedFiles = new HashSet<string>();
             foreach (var voiceGroup in crrContext.UserVoices.VoiceGroups)
             {
                 foreach (var voice in voiceGroup.Voices)
@@ -415,8 +420,8 @@ namespace melvebex.LoadingPage
                     {
                         var filePath = $"{localAppVoiceFolder}\\{voice.Avatar}.mp3";
                         // An existing file counts as cached and is never downloaded again, so
-                        // samples persist across runs.
-                        if (!System.IO.File.Exists(filePath))
+                        // samples persist across runs. An avatar that voices share is queued once.
+                        if (!System.IO.File.Exists(filePath) && queuedFiles.Add(filePath))
                         {
                             // Each missing sample downloads in parallel on the thread pool. The
                             // file is written only on OK, so a failed download leaves no file and

@@ -44,8 +44,8 @@ namespace melvebex.Login
         }
 
         /// <summary>
-        /// Stops the carousel and blocks until any running login thread ends before the page goes
-        /// away.
+        /// Stops the carousel, cancels authentication in progress and blocks until any running
+        /// login thread ends before the page goes away.
         /// </summary>
         private void LoginPage_Unloaded(object sender, RoutedEventArgs e)
         {
@@ -54,6 +54,7 @@ namespace melvebex.Login
             Timer.Tick -= Timer_Tick;
             if (LoginThread != null)
             {
+                CurrentContext.Get().Manager.CancelAuthentication();
                 LoginThread.Join();
                 LoginThread = null;
             }
@@ -121,8 +122,8 @@ namespace melvebex.Login
         }
 
         /// <summary>
-        /// Runs on LoginThread; navigation is marshalled to the UI thread through
-        /// Dispatcher.Invoke.
+        /// Runs on LoginThread; navigation is posted to the UI thread through
+        /// Dispatcher.InvokeAsync, so the thread never waits on a UI thread that is joining it.
         /// </summary>
         private void HandleLogin(string type, Soldevik.Globals globals)
         {
@@ -130,7 +131,7 @@ namespace melvebex.Login
             if (globals.Manager.CreateUser(type))
             {
                 WindowsUtility.SetPPTWindowTopMost();
-                this.Dispatcher.Invoke(() =>
+                this.Dispatcher.InvokeAsync(() =>
                 {
                     // Both ids must be non-empty to resume; a workspace without a project is
                     // cleared and the user picks a workspace again.

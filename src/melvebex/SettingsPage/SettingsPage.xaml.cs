@@ -153,8 +153,8 @@ namespace melvebex.SettingsPage
         }
 
         /// <summary>
-        /// Relies on the session's WorkspaceId being present in WorkspacesList. The id is cached in
-        /// SelectedWorkspaceID so a later pick can be compared against it.
+        /// Selects the session's workspace in WorkspacesList, or none when it is not there. The id
+        /// is cached in SelectedWorkspaceID so a later pick can be compared against it.
         /// </summary>
         private void GetWorkspaceDetails()
         {
@@ -163,7 +163,7 @@ namespace melvebex.SettingsPage
             string currentWorkspaceId = globals.Session.WorkspaceId;
             WorkspaceDetails current = WorkspacesList.FirstOrDefault(x => x.WorkspaceId == currentWorkspaceId);
             SelectedWorkspace = current;
-            SelectedWorkspaceID = SelectedWorkspace.WorkspaceId;
+            SelectedWorkspaceID = SelectedWorkspace?.WorkspaceId;
         }
         /// <summary>
         /// Fetches the project state, shows the remaining project count and applies feature flags
