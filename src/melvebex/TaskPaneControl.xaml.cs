@@ -595,7 +595,7 @@ namespace melvebex
                 : new Mp3FileReader(memoryStream);
         }
 
-        private static void MarkNotRendered(BlockControl blockControl)
+        internal static void MarkNotRendered(BlockControl blockControl)
         {
             foreach (SubBlockControl subBlockControl in blockControl.StackPanelBlock.Children)
             {

@@ -526,14 +526,7 @@ namespace melvebex.Components
                     {
                         Soldevik.CommonCode.HandleHttpErrors(renderSubBlocksHttpResponse);
                         renderSuccess = false;
-                        this.Dispatcher.Invoke(() =>
-                        {
-                            foreach (SubBlockControl subBlockControl in StackPanelBlock.Children)
-                            {
-                                subBlockControl.MediaState = Soldevik.MediaStateEnum.NOT_RENDERED;
-                            }
-                            this.MediaState = Soldevik.MediaStateEnum.NOT_RENDERED;
-                        });
+                        this.Dispatcher.Invoke(() => TaskPaneControl.MarkNotRendered(this));
                         return renderSuccess;
                     }
 
