@@ -148,13 +148,13 @@ namespace Soldevik
             Globals.LOG_FUNCTION();
             var context = CurrentContext.Get();
             // Needs only the token; no workspace is passed, unlike most other calls.
-            HttpResponse response = await HttpClient.GetListOfWorspacesAsync(context.Session.Token.IdToken);
+            HttpResponse response = await HttpClient.GetListOfWorkspacesAsync(context.Session.Token.IdToken);
             if (HttpStatusCode.Unauthorized == response.StatusCode)
             {
                 response.StatusCode = context.Session.RefreshIdToken();
                 if (HttpStatusCode.OK == response.StatusCode)
                 {
-                    response = await HttpClient.GetListOfWorspacesAsync(context.Session.Token.IdToken);
+                    response = await HttpClient.GetListOfWorkspacesAsync(context.Session.Token.IdToken);
                 }
             }
             return response;

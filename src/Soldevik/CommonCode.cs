@@ -74,7 +74,7 @@ namespace Soldevik
             return allblockIdAndsubblockIdsMap;
         }
 
-        public static System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<string>> GetBlockIddSubBlockIdsMap(string blockId)
+        public static System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<string>> GetBlockIdSubBlockIdsMap(string blockId)
         {
             // The result holds at most one entry, or is empty when the id is unknown.
             System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<string>> blockIdAndSubBlockIdsMap = CurrentContext.Get().Project.Blocks

@@ -108,7 +108,7 @@ namespace Soldevik
             return ExtractResponse(response);
         }
 
-        public static async Task<HttpResponse> GetListOfWorspacesAsync(string idToken)
+        public static async Task<HttpResponse> GetListOfWorkspacesAsync(string idToken)
         {
             SetSecurityProtocol();
 

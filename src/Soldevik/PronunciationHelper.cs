@@ -240,7 +240,7 @@ namespace Soldevik
             if (result == true)
             {
                 // Old pronunciation updated using new one
-                UpdateExisitngPronuncitation(inlineUI, ref view);
+                UpdateExistingPronunciation(inlineUI, ref view);
 
                 // Call Sync API
                 await SyncSubBlockProperties(blockId, subBlockId, subBlockControl.SubBlockText.Document);
@@ -258,7 +258,7 @@ namespace Soldevik
         /// Delete turns the marked word back into a plain Run in place; any other state updates Alt
         /// and SayAs on the existing block.
         /// </summary>
-        private static void UpdateExisitngPronuncitation(InlineUIContainer inlineUI, ref PronunciationDialog view)
+        private static void UpdateExistingPronunciation(InlineUIContainer inlineUI, ref PronunciationDialog view)
         {
             MixPanelHelper helper = new MixPanelHelper();
             MixPanelRequest mixPanelRequest = null;

@@ -46,7 +46,7 @@ namespace Soldevik
             Globals.LOG_FUNCTION();
 
             int availablePort = Utilities.GetUnusedPort();
-            var url = ContructLoginUrl(type, availablePort);
+            var url = ConstructLoginUrl(type, availablePort);
 
             var server_url = $"http://localhost:{availablePort}/";
 
@@ -80,7 +80,7 @@ namespace Soldevik
             Server.StopListening();
         }
 
-        public string ContructLoginUrl(string type, int port)
+        public string ConstructLoginUrl(string type, int port)
         {
             string source = System.Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes("ppt-plugin"));
             string encodeMsg = System.Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(port.ToString()));

@@ -13,7 +13,7 @@ namespace Soldevik
             Session = session;
         }
 
-        public bool VerifyUserAsync()
+        public bool VerifyUser()
         {
             Globals.LOG_FUNCTION();
             

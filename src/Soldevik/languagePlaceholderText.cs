@@ -38,7 +38,7 @@ namespace Soldevik
         /// </summary>
         public static string GetPlaceholderText(string language, string accent)
         {
-            var combinedLanguage = CheckoutException(language, accent);
+            var combinedLanguage = GetLanguageKey(language, accent);
             return PlaceholderText.ContainsKey(combinedLanguage) ? PlaceholderText[combinedLanguage] : PlaceholderText["Default"];
         }
 
@@ -47,7 +47,7 @@ namespace Soldevik
         /// becomes "Portuguese - Brazil". With an empty accent the plain name is returned, which
         /// then falls back to Default.
         /// </summary>
-        private static string CheckoutException(string language, string accent)
+        private static string GetLanguageKey(string language, string accent)
         {
             if (language == "Chinese")
                 return CommonCode.ConcatenateLanguageAndAccent(language, accent);

@@ -339,7 +339,7 @@ namespace melvebex
                 blockControl.MediaState = MediaStateEnum.NOT_RENDERED;
 
                 await Sync(APIHelper.SyncSubBlockProperties, subBlockProperties);
-                await Sync(APIHelper.SyncSubBlockOrder, CommonCode.GetBlockIddSubBlockIdsMap(blockId));
+                await Sync(APIHelper.SyncSubBlockOrder, CommonCode.GetBlockIdSubBlockIdsMap(blockId));
                 PostMixPanelEvent(new MixPanelHelper().CreateEventForFetchSpeakerNotes("Yes", StringConstants.MPE_ENTRY_POINT_BLOCK));
             });
         }
@@ -483,7 +483,7 @@ namespace melvebex
             PronunciationHelper.UpdateRichTextBox(firstControl.SubBlockText, first.PhrasePropertiesList);
 
             await Sync(APIHelper.SyncSubBlockProperties, subBlockProperties);
-            await Sync(APIHelper.SyncSubBlockOrder, CommonCode.GetBlockIddSubBlockIdsMap(block.BlockId));
+            await Sync(APIHelper.SyncSubBlockOrder, CommonCode.GetBlockIdSubBlockIdsMap(block.BlockId));
         }
 
         private static TextToSpeech CreateTextToSpeech(BlockV2 block)

@@ -28,7 +28,7 @@ namespace melvebex
             globals.InitializeToastMessage(ShowToastMessage);
 
             // A user still signed in goes on as after a login: a lone id is cleared too.
-            if (globals.Manager.VerifyUserAsync())
+            if (globals.Manager.VerifyUser())
             {
                 if ((globals.Session.WorkspaceId.Length > 0) && (globals.Session.ProjectId.Length > 0))
                 {

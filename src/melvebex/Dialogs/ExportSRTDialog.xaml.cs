@@ -50,7 +50,7 @@ namespace melvebex.Dialogs
                 status = false;
                 // The two-second pause keeps the status text visible before the dialog closes.
                 await Task.Delay(2000);
-                WindowCLose(status);
+                WindowClose(status);
                 return;
             }
 
@@ -128,9 +128,9 @@ namespace melvebex.Dialogs
             // This runs on every path except render failure, including an OK export reply with no
             // string taskId, which leaves status true and DownloadUrl null.
             await Task.Delay(2000);
-            WindowCLose(status);
+            WindowClose(status);
         }
-        private void WindowCLose(bool status)
+        private void WindowClose(bool status)
         {
             // GetWindow returns this dialog itself; setting DialogResult throws if the window was
             // not opened with ShowDialog.

@@ -21,7 +21,7 @@ namespace Soldevik.Tests
             var token = Service.IdToken();
             Assert.Equal("usr-ada", Service.Read<SimpleUserResponse>(HttpClient.GetUserState(token).Result).UserId);
 
-            var workspaces = Service.Read<List<WorkspaceDetails>>(HttpClient.GetListOfWorspacesAsync(token).Result);
+            var workspaces = Service.Read<List<WorkspaceDetails>>(HttpClient.GetListOfWorkspacesAsync(token).Result);
             Assert.Contains(workspaces, w => w.WorkspaceId == "ws-pro" && w.PricingPlanDisplayName == "Pro Monthly");
 
             var voices = Service.Read<SimpleUserVoiceResponse>(HttpClient.GetUserVoicesAsync(token, "ws-pro").Result);

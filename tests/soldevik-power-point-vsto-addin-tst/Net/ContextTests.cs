@@ -52,8 +52,8 @@ namespace Soldevik.Tests
             var map = CommonCode.GetAllBlockIdSubBlockIdsMap();
             Assert.Equal(ids, map.Keys.ToList());
             var second = globals.Project.Blocks[1];
-            Assert.Equal(second.SubBlocks[0].SubBlockId, CommonCode.GetBlockIddSubBlockIdsMap(second.BlockId)[second.BlockId].Single());
-            Assert.Empty(CommonCode.GetBlockIddSubBlockIdsMap("BLKnone"));
+            Assert.Equal(second.SubBlocks[0].SubBlockId, CommonCode.GetBlockIdSubBlockIdsMap(second.BlockId)[second.BlockId].Single());
+            Assert.Empty(CommonCode.GetBlockIdSubBlockIdsMap("BLKnone"));
             // Timestamp and counter alone keep every id apart, before the random letters.
             Assert.Equal(4, map.SelectMany(entry => entry.Value.Prepend(entry.Key)).Select(id => id.Substring(3, 15)).Distinct().Count());
 

@@ -12,7 +12,7 @@ namespace Soldevik.Tests
             Host.NewPresentation();
             var session = new SessionManager();
             int port = Utilities.GetUnusedPort();
-            string loginUrl = session.ContructLoginUrl("LOGIN", port);
+            string loginUrl = session.ConstructLoginUrl("LOGIN", port);
             Assert.StartsWith(System.Environment.GetEnvironmentVariable("SOLDEVIK_SERVICE_URL") + "studio/login?type=LOGIN", loginUrl);
 
             // The browser's part: open the sign-in page.
