@@ -19,7 +19,7 @@ namespace Soldevik
         {
             Globals.LOG_FUNCTION();
 
-            var subMenu = new MessageBox
+            var messageBox = new MessageBox
             {
                 DialogTitle = title,
                 Message = message,
@@ -29,20 +29,20 @@ namespace Soldevik
 
             // Setting the owner to the host window handle keeps the dialog above the presentation
             // window and modal to it.
-            var helper = new WindowInteropHelper(subMenu)
+            var helper = new WindowInteropHelper(messageBox)
             {
                 Owner = (IntPtr)melvebex.Globals.ThisAddIn.Application.ActiveWindow.HWND
             };
 
-            var _dialogBackGround = new DialogBackGround();
+            var dialogBackGround = new DialogBackGround();
 
             // The dimmed background is shown before the modal call and closed after it returns, so
             // it covers the host only while the dialog is open.
-            _dialogBackGround.Show();
+            dialogBackGround.Show();
 
-            var result = subMenu.ShowDialog();
+            var result = messageBox.ShowDialog();
 
-            _dialogBackGround.Close();
+            dialogBackGround.Close();
 
             // ShowDialog returns a nullable bool; only an explicit true counts as confirmation, so
             // false or null (window closed) runs the cancel callback.

@@ -83,9 +83,9 @@ namespace Soldevik
         public string ConstructLoginUrl(string type, int port)
         {
             string source = System.Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes("ppt-plugin"));
-            string encodeMsg = System.Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(port.ToString()));
+            string encodedPort = System.Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(port.ToString()));
 
-            return HttpClient.ServiceUrl("https://studio.example/") + "studio/login?type=" + type + "&source=" + source + "&port=" + encodeMsg;
+            return HttpClient.ServiceUrl("https://studio.example/") + "studio/login?type=" + type + "&source=" + source + "&port=" + encodedPort;
         }
 
         public void SetProjectId(string projectId)

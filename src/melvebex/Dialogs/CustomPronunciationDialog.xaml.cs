@@ -121,17 +121,17 @@ namespace melvebex.Dialogs
         /// </summary>
         private void CustomPronunciationDialog_Loaded(object sender, RoutedEventArgs e)
         {
-            string event_eding = "Edit";
+            string entryPoint = "Edit";
             if (PronunciationState == PronunciationStateEnum.CREATE_NEW_PRONUNCIATION)
             {
                 ButtonCreateAndApplyToProject.Visibility = Visibility.Visible;
-                event_eding = "Create";
+                entryPoint = "Create";
             }
 
             Loaded -= CustomPronunciationDialog_Loaded;
 
             MixPanelHelper mixPanelHelper = new MixPanelHelper();
-            MixPanelRequest mixPanelRequest = mixPanelHelper.CreateEventForCustomPronunciationStart(event_eding);
+            MixPanelRequest mixPanelRequest = mixPanelHelper.CreateEventForCustomPronunciationStart(entryPoint);
             var options = new JsonSerializerOptions(JsonSerializerDefaults.Web);
             string jsonString = JsonSerializer.Serialize(mixPanelRequest, options);
             // Fire-and-forget so the analytics post never delays the dialog.
@@ -188,8 +188,8 @@ namespace melvebex.Dialogs
             {
                 // An entry counts as a duplicate only if word (ignoring case), alternate and SayAs
                 // all match. A duplicate shows a toast and closes with false.
-                var index = globals.PronunciationList.Find(x => string.Equals(x.Word, DefaultWord, StringComparison.OrdinalIgnoreCase) && x.Alternate == alternate && x.SayAs == SayAs);
-                if (index == null)
+                var existing = globals.PronunciationList.Find(x => string.Equals(x.Word, DefaultWord, StringComparison.OrdinalIgnoreCase) && x.Alternate == alternate && x.SayAs == SayAs);
+                if (existing == null)
                 {
                     globals.PronunciationList.Add(pronunciation);
                     ExistingAlternateWord = pronunciation.Alternate;
@@ -528,8 +528,8 @@ namespace melvebex.Dialogs
             };
 
             Soldevik.Globals globals = CurrentContext.Get();
-            var index = globals.PronunciationList.Find(x => string.Equals(x.Word, DefaultWord, StringComparison.OrdinalIgnoreCase) && x.Alternate == alternate && x.SayAs == SayAs);
-            if (index != null)
+            var existing = globals.PronunciationList.Find(x => string.Equals(x.Word, DefaultWord, StringComparison.OrdinalIgnoreCase) && x.Alternate == alternate && x.SayAs == SayAs);
+            if (existing != null)
             {
                 Log.Warning("Pronunciation already exists");
                 globals.ToastMessage(ToastMessageLoggingStates.WARN, "Pronunciation already exists");
@@ -557,14 +557,14 @@ namespace melvebex.Dialogs
                 List<Pronunciation> pronunciations = globals.Project.Pronunciations;
                 // Replaces the first project entry for this word, whatever its alternate, or adds
                 // one. The word is rewritten in DefaultWord's casing.
-                Pronunciation index2 = pronunciations.FirstOrDefault(x => string.Equals(x.Word, DefaultWord, StringComparison.OrdinalIgnoreCase));
-                if (index2 != null)
+                Pronunciation projectPronunciation = pronunciations.FirstOrDefault(x => string.Equals(x.Word, DefaultWord, StringComparison.OrdinalIgnoreCase));
+                if (projectPronunciation != null)
                 {
-                    index2.Word = DefaultWord;
-                    index2.Alternate = newPronunciation.Alternate;
-                    index2.Style = "";
-                    index2.SayAs = SayAs;
-                    index2.VoiceId = VoiceId;
+                    projectPronunciation.Word = DefaultWord;
+                    projectPronunciation.Alternate = newPronunciation.Alternate;
+                    projectPronunciation.Style = "";
+                    projectPronunciation.SayAs = SayAs;
+                    projectPronunciation.VoiceId = VoiceId;
                 }
                 else
                 {

@@ -54,7 +54,7 @@ namespace melvebex.Dialogs
                 return;
             }
 
-            var modelObj = new
+            var requestBody = new
             {
                 modelType = "SINGLE_SRT",
                 isDownloadLimitReached = false,
@@ -63,7 +63,7 @@ namespace melvebex.Dialogs
                 fileExportResolution = "BLOCK"
             };
 
-            jsonString = JsonSerializer.Serialize(modelObj,options);
+            jsonString = JsonSerializer.Serialize(requestBody,options);
             HttpResponse response = await APIHelper.ExportTranscriptionFileAsync(jsonString);
             if (response.StatusCode == HttpStatusCode.OK)
             {

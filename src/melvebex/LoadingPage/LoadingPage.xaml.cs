@@ -151,10 +151,10 @@ namespace melvebex.LoadingPage
                         // LoadPPTState returns an empty string if the state request fails, so the
                         // dialog can get no project count.
                         var prjLimitReached = new ProjectLimitReached(await LoadPPTState());
-                        var mainWinHandle = new WindowInteropHelper(prjLimitReached);
+                        var helper = new WindowInteropHelper(prjLimitReached);
                         // Owning the dialog by the PowerPoint window handle keeps it above the
                         // presentation window instead of behind it.
-                        mainWinHandle.Owner = (IntPtr)Globals.ThisAddIn.Application.ActiveWindow.HWND;
+                        helper.Owner = (IntPtr)Globals.ThisAddIn.Application.ActiveWindow.HWND;
                         // The background is shown before the modal dialog and closed after it
                         // returns. ShowDialog blocks until the user dismisses the dialog.
                         var dialogBackGround = new DialogBackGround();

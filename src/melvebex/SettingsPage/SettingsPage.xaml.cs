@@ -177,21 +177,21 @@ namespace melvebex.SettingsPage
             {
                 // Deserialize the JSON data into a pptState object
                 JsonSerializerOptions options = new JsonSerializerOptions(JsonSerializerDefaults.Web);
-                PptWorkspace obj = JsonSerializer.Deserialize<PptWorkspace>(response.Content, options);
+                PptWorkspace pptWorkspace = JsonSerializer.Deserialize<PptWorkspace>(response.Content, options);
                 //Set the max remaining project count
-                if (obj.Data.NewPricingEnabled)
+                if (pptWorkspace.Data.NewPricingEnabled)
                 {
                     // Remaining count, e.g. MaxTotalProjects 10 and TotalProjects 7 gives "3/10
                     // projects available".
-                    int projects = obj.Data.Limits.MaxTotalProjects - obj.Data.TotalProjects;
-                    TextBlockProjectCount.Text = $"{projects}/{obj.Data.Limits.MaxTotalProjects} projects available";
+                    int projects = pptWorkspace.Data.Limits.MaxTotalProjects - pptWorkspace.Data.TotalProjects;
+                    TextBlockProjectCount.Text = $"{projects}/{pptWorkspace.Data.Limits.MaxTotalProjects} projects available";
                 }
                 else
                 {
                     // Without the new pricing, no project count is shown.
                     TextBlockProjectCount.Visibility = Visibility.Hidden;
                 }
-                CommonCode.SetFeatureFlags(CurrentContext.Get(), obj, response.DateTime);
+                CommonCode.SetFeatureFlags(CurrentContext.Get(), pptWorkspace, response.DateTime);
                 GridCircularLoader.Visibility = Visibility.Hidden;
             }
             else
