@@ -46,7 +46,7 @@ namespace Soldevik
             Globals.LOG_FUNCTION();
             var context = CurrentContext.Get();
             // Uses the same single refresh-and-retry rule as the project details call.
-            HttpResponse response = await HttpClient.GetPPTState(context.Session.Token.IdToken, context.Session.WorkspaceId);;
+            HttpResponse response = await HttpClient.GetPPTState(context.Session.Token.IdToken, context.Session.WorkspaceId);
             if (HttpStatusCode.Unauthorized == response.StatusCode)
             {
                 response.StatusCode = context.Session.RefreshIdToken();
@@ -256,7 +256,7 @@ namespace Soldevik
             var context = CurrentContext.Get();
             // Same retry rule as rendering; the status request body is sent again unchanged on
             // retry.
-            HttpResponse response = await HttpClient.RenderSubBlocksStatus(context.Session.Token.IdToken, context.Project.ProjectId, context.Session.WorkspaceId, requestBody, cancellationToken); ;
+            HttpResponse response = await HttpClient.RenderSubBlocksStatus(context.Session.Token.IdToken, context.Project.ProjectId, context.Session.WorkspaceId, requestBody, cancellationToken);
             if (HttpStatusCode.Unauthorized == response.StatusCode)
             {
                 response.StatusCode = context.Session.RefreshIdToken();
@@ -279,7 +279,7 @@ namespace Soldevik
             Globals.LOG_FUNCTION();
             var context = CurrentContext.Get();
             // Unlike most calls, this one passes the project id but no workspace id.
-            HttpResponse response = await HttpClient.GetCheckPronunciationAsync(context.Session.Token.IdToken, context.Project.ProjectId, voiceId, requestBody, cancellationToken);;
+            HttpResponse response = await HttpClient.GetCheckPronunciationAsync(context.Session.Token.IdToken, context.Project.ProjectId, voiceId, requestBody, cancellationToken);
             if (HttpStatusCode.Unauthorized == response.StatusCode)
             {
                 response.StatusCode = context.Session.RefreshIdToken();

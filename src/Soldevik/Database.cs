@@ -68,8 +68,7 @@ namespace Soldevik
         //delete all keys from the Metadata collection instance 
         public void DeleteAll()
         {
-            var query = Collection.DeleteAll();
-
+            Collection.DeleteAll();
         }
 
         /// <summary>
@@ -77,8 +76,7 @@ namespace Soldevik
         /// </summary>
         public bool Delete(string key)
         {
-            var query = Collection.DeleteMany(x => x.Key == key) > 0;
-            return query;
+            return Collection.DeleteMany(x => x.Key == key) > 0;
         }
 
         //dispose the Litedb database

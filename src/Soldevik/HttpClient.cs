@@ -38,7 +38,7 @@ namespace Soldevik
             SetSecurityProtocol();
 
             var client = new RestClient(ServiceUrl("https://securetoken.googleapis.com/"));
-            var request = new RestRequest($"{"/v1/token"}", Method.Post);
+            var request = new RestRequest(ClientConfig.FIREBASE_TOKEN_PATH, Method.Post);
             request.AddQueryParameter("key", "YOUR_API_KEY");
             request.AddQueryParameter("grant_type", "refresh_token");
             request.AddQueryParameter("refresh_token", refreshToken ?? "");
@@ -138,7 +138,7 @@ namespace Soldevik
             SetSecurityProtocol();
 
             //API Request
-            var request = new RestRequest($"/Prod/ppt/project/" + projectId, Method.Post);
+            var request = new RestRequest(ClientConfig.PROD_PPT_PROJECT_PATH + projectId, Method.Post);
             request.AddHeader("idToken", $"{idToken}");
             request.AddHeader("workspaceId", workspaceId ?? "");
             request.AddJsonBody("\"" + filename + "\"");
@@ -151,7 +151,7 @@ namespace Soldevik
             SetSecurityProtocol();
 
             //API Request
-            var request = new RestRequest($"/Prod/ppt/state", Method.Post);
+            var request = new RestRequest(ClientConfig.PPT_STATE_PATH, Method.Post);
             request.AddHeader("idToken", $"{idToken}");
             request.AddHeader("workspaceId", workspaceId ?? "");
             var response = await BaseUrlClient.ExecuteAsync(request);
@@ -273,7 +273,7 @@ namespace Soldevik
             SetSecurityProtocol();
 
             //API Request
-            var request = new RestRequest($"/Prod/v2/pronunciation/sync/PRIVATE", Method.Post);
+            var request = new RestRequest(ClientConfig.PRONUNCIATION_SYNC_PATH, Method.Post);
             request.AddHeader("Origin", "WINDOWS_PLUGIN");
             request.AddHeader("idToken", idToken ?? "");
             request.AddHeader("workspaceId", workspaceId ?? "");
@@ -287,7 +287,7 @@ namespace Soldevik
             SetSecurityProtocol();
 
             //API Request
-            var request = new RestRequest($"/Prod/v2/pronunciation/library", Method.Get);
+            var request = new RestRequest(ClientConfig.PRONUNCIATION_LIBRARY_PATH, Method.Get);
             request.AddHeader("Origin", "WINDOWS_PLUGIN");
             request.AddHeader("idToken", idToken ?? "");
             request.AddHeader("workspaceId", workspaceId ?? "");
@@ -341,7 +341,7 @@ namespace Soldevik
             SetSecurityProtocol();
 
             //API Request
-            var request = new RestRequest($"/generic/send-event", Method.Post);
+            var request = new RestRequest("/generic/send-event", Method.Post);
             request.AddHeader("idToken", idToken ?? "");
             request.AddHeader("Origin", "WINDOWS_PLUGIN");
             request.AddHeader("workspaceId", workspaceId ?? "");

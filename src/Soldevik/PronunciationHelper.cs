@@ -420,12 +420,11 @@ namespace Soldevik
                     // if last inline is space then remove it and add itt at beginning of second string
                     if (paragraph.Inlines.Count > 0)
                     {
-                        Inline lastRun = paragraph.Inlines.Last() as Inline;
                         if (paragraph.Inlines.Last() is Run run)
                         {
                             if (run.Text == " ")
                             {
-                                paragraph.Inlines.Remove(lastRun);
+                                paragraph.Inlines.Remove(run);
                                 // add it at beginning of second string
                                 normaltext = normaltext.Insert(0, " ");
                             }
