@@ -35,7 +35,7 @@ namespace Soldevik
               
                 if (optionsResponse.StatusCode == 200)
                 {
-                    if (optionsRequest.HttpMethod == "OPTIONS")
+                    if (optionsRequest.HttpMethod == ClientConfig.HTTP_METHOD_OPTIONS)
                     {
                         HandleOptions(optionsRequest, optionsResponse);
 
@@ -44,7 +44,7 @@ namespace Soldevik
                         HttpListenerResponse postResponse = postContext.Response;
                         if (postResponse.StatusCode == 200)
                         {
-                            if (postRequest.HttpMethod == "POST")
+                            if (postRequest.HttpMethod == ClientConfig.HTTP_METHOD_POST)
                             {
                                 resultString = HandlePost(postRequest, postResponse);
                             }
@@ -90,10 +90,10 @@ namespace Soldevik
         public void HandleOptions(HttpListenerRequest request, HttpListenerResponse response)
         {
             Globals.LOG_FUNCTION("HandleOptions");
-            response.AddHeader("Access-Control-Allow-Origin", "https://voicestudio.example");
-            response.AddHeader("Access-Control-Allow-Methods", "POST");
-            response.AddHeader("Access-Control-Allow-Headers", "*");
-            response.AddHeader("Content-Type", "application/json");
+            response.AddHeader(ClientConfig.ACCESS_CONTROL_ALLOW_ORIGIN, ClientConfig.CORS_ALLOWED_URL);
+            response.AddHeader(ClientConfig.ACCESS_CONTROL_ALLOW_METHODS, ClientConfig.HTTP_METHOD_POST);
+            response.AddHeader(ClientConfig.ACCESS_CONTROL_ALLOW_HEADERS, "*");
+            response.AddHeader(StringConstants.CONTENT_TYPE, ClientConfig.APPLICATION_JSON);
             response.StatusCode = 200;
             response.Close();
         }
@@ -108,8 +108,8 @@ namespace Soldevik
             string safeBody = JsonSerializer.Serialize(safeBodyObject);
             var buffer = Encoding.UTF8.GetBytes(safeBody);
 
-            response.AddHeader("Access-Control-Allow-Origin", "https://voicestudio.example");
-            response.AddHeader("Content-Type", "application/json");
+            response.AddHeader(ClientConfig.ACCESS_CONTROL_ALLOW_ORIGIN, ClientConfig.CORS_ALLOWED_URL);
+            response.AddHeader(StringConstants.CONTENT_TYPE, ClientConfig.APPLICATION_JSON);
             response.ContentLength64 = buffer.Length;
             response.OutputStream.Write(buffer, 0, buffer.Length);
             response.StatusCode = 200;

@@ -82,7 +82,7 @@ namespace Soldevik
 
         public string ConstructLoginUrl(string type, int port)
         {
-            string source = System.Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes("ppt-plugin"));
+            string source = System.Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(ClientConfig.TYPE_PPT_PLUGIN));
             string encodedPort = System.Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(port.ToString()));
 
             return HttpClient.ServiceUrl("https://studio.example/") + "studio/login?type=" + type + "&source=" + source + "&port=" + encodedPort;
@@ -91,41 +91,41 @@ namespace Soldevik
         public void SetProjectId(string projectId)
         {
             ProjectId = projectId;
-            DocumentProperty.UpdateId("SOLDEVIK_PROJECT_ID", projectId);
+            DocumentProperty.UpdateId(StringConstants.SOLDEVIK_PROJECT_ID, projectId);
         }
 
         public string GetProjectId()
         {
-            return DocumentProperty.GetId("SOLDEVIK_PROJECT_ID");
+            return DocumentProperty.GetId(StringConstants.SOLDEVIK_PROJECT_ID);
         }
 
         public void DeleteProjectId()
         {
             ProjectId = string.Empty;
-            DocumentProperty.DeleteId("SOLDEVIK_PROJECT_ID");
+            DocumentProperty.DeleteId(StringConstants.SOLDEVIK_PROJECT_ID);
         }
 
         public void SetWorkspaceId(string workspaceId)
         {
             WorkspaceId = workspaceId;
-            DocumentProperty.UpdateId("SOLDEVIK_WORKSPACE_ID", workspaceId);
+            DocumentProperty.UpdateId(StringConstants.SOLDEVIK_WORKSPACE_ID, workspaceId);
         }
 
         public string GetWorkspaceId()
         {
-            return DocumentProperty.GetId("SOLDEVIK_WORKSPACE_ID");
+            return DocumentProperty.GetId(StringConstants.SOLDEVIK_WORKSPACE_ID);
         }
 
         public void DeleteWorkspaceId()
         {
             WorkspaceId = string.Empty;
-            DocumentProperty.DeleteId("SOLDEVIK_WORKSPACE_ID");
+            DocumentProperty.DeleteId(StringConstants.SOLDEVIK_WORKSPACE_ID);
         }
 
         public void UpdateWorkspaceId(string workspaceId)
         {
             WorkspaceId = workspaceId;
-            DocumentProperty.UpdateId("SOLDEVIK_WORKSPACE_ID", workspaceId);
+            DocumentProperty.UpdateId(StringConstants.SOLDEVIK_WORKSPACE_ID, workspaceId);
         }
 
         public void DeleteTokens()

@@ -34,7 +34,7 @@ namespace melvebex.Dialogs
         {
             // The source tag is the UTF-8 text of "ppt-plugin" Base64-encoded, not sent as plain
             // text.
-            string sourceBase64 = Convert.ToBase64String(Encoding.UTF8.GetBytes("ppt-plugin"));
+            string sourceBase64 = Convert.ToBase64String(Encoding.UTF8.GetBytes(Soldevik.ClientConfig.TYPE_PPT_PLUGIN));
             // On .NET Framework, Process.Start uses shell execute by default, so the URL opens in
             // the default browser.
             Process.Start($"https://voiceover.example/pricing?source={sourceBase64}");
