@@ -168,13 +168,13 @@ namespace Soldevik
         public static string GetSubBlockId()
         {
             // The "SBL" and "BLK" prefixes tell sub-block ids apart from block ids.
-            string subBlockId = NumberGenerator.GenerateId(prefix: "SBL");
+            string subBlockId = NumberGenerator.GenerateId(prefix: StringConstants.SUB_BLOCK);
             return subBlockId;
         }
 
         public static string GetBlockID()
         {
-            string blockId = NumberGenerator.GenerateId(prefix: "BLK");
+            string blockId = NumberGenerator.GenerateId(prefix: StringConstants.BLOCK);
             return blockId;
         }
 
@@ -220,12 +220,12 @@ namespace Soldevik
                 {
                     // A missing tag reads as an empty string, so the length check stops Delete
                     // from being called on absent tags.
-                    if (slide.Tags["blockId"].Length > 0)
-                        slide.Tags.Delete("blockId");
+                    if (slide.Tags[StringConstants.TAG_BLOCK_ID].Length > 0)
+                        slide.Tags.Delete(StringConstants.TAG_BLOCK_ID);
                     foreach (PowerPoint.Shape sh in slide.Shapes)
                     {
-                        if (sh.Tags["SBL"].Length > 0)
-                            sh.Tags.Delete("SBL");
+                        if (sh.Tags[StringConstants.SUB_BLOCK].Length > 0)
+                            sh.Tags.Delete(StringConstants.SUB_BLOCK);
                     }
                 }
             }
@@ -249,7 +249,7 @@ namespace Soldevik
                 // audio shape on the slide.
                 foreach (PowerPoint.Shape sh in slide.Shapes)
                 {
-                    if (sh.Tags["SBL"] == subBlockId)
+                    if (sh.Tags[StringConstants.SUB_BLOCK] == subBlockId)
                         sh.Delete();
                 }
             }
@@ -275,7 +275,7 @@ namespace Soldevik
 
             // This tag is what the removal loop above and UnlinkSlideData use to find the shape
             // again.
-            shape.Tags.Add("SBL", subBlockId);
+            shape.Tags.Add(StringConstants.SUB_BLOCK, subBlockId);
 
         }
 

@@ -338,7 +338,7 @@ namespace Soldevik
                         {
                             // Every container not tagged "Pronunciation" is read as a pause, so
                             // its child must be a TextBlock.
-                            if (inlineUIContainer.Tag as string == "Pronunciation")
+                            if (inlineUIContainer.Tag as string == StringConstants.TAG_PRONUNCIATION)
                             {
                                 // Add pronunciation text
                                 PronunciationTextBlock pronunciationTextBlock = inlineUIContainer.Child as PronunciationTextBlock;
@@ -442,7 +442,7 @@ namespace Soldevik
                         Foreground = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#005EFF"))
                     };
                     InlineUIContainer inlineNormaltextUI = new InlineUIContainer(pauseTextBlock);
-                    inlineNormaltextUI.Tag = "Pause";
+                    inlineNormaltextUI.Tag = StringConstants.TAG_PAUSE;
                     paragraph.Inlines.Add(inlineNormaltextUI);
                 }
                 else if (IsThisPronunciationText(phraseProperty))
@@ -460,7 +460,7 @@ namespace Soldevik
                     // GetPhrasePropertyList and SyncSubBlockProperties use to read the phrases
                     // back.
                     InlineUIContainer inlinePronunciationUI = new InlineUIContainer(pronunciationTextBlock);
-                    inlinePronunciationUI.Tag = "Pronunciation";
+                    inlinePronunciationUI.Tag = StringConstants.TAG_PRONUNCIATION;
                     inlinePronunciationUI.Cursor = Cursors.Hand;
                     paragraph.Inlines.Add(inlinePronunciationUI);
                 }
@@ -552,7 +552,7 @@ namespace Soldevik
                         }
                         else if (inline is InlineUIContainer inlineUIContainer)
                         {
-                            if (inlineUIContainer.Tag as string == "Pronunciation")
+                            if (inlineUIContainer.Tag as string == StringConstants.TAG_PRONUNCIATION)
                             {
                                 // Add pronunciation text
                                 PronunciationTextBlock pronunciationTextBlock = inlineUIContainer.Child as PronunciationTextBlock;

@@ -323,7 +323,7 @@ namespace melvebex
                 BlockV2 block = globals.Project.Blocks.Find(b => b.BlockId == blockId);
                 PowerPoint.Slide slide = globals.ThisPresentation.Slides.FindBySlideID(int.Parse(slideId));
                 string notes = FetchSpeakerNotesPage.FetchSpeakerNotesPage.GetSpeakerNotes(slide);
-                foreach (PowerPoint.Shape shape in slide.Shapes.Cast<PowerPoint.Shape>().Where(sh => block.SubBlocks.Exists(s => s.SubBlockId == sh.Tags["SBL"])).ToList())
+                foreach (PowerPoint.Shape shape in slide.Shapes.Cast<PowerPoint.Shape>().Where(sh => block.SubBlocks.Exists(s => s.SubBlockId == sh.Tags[StringConstants.SUB_BLOCK])).ToList())
                 {
                     shape.Delete();
                 }

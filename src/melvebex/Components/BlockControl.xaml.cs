@@ -841,27 +841,27 @@ namespace melvebex.Components
 
         private void SelectPauseValueContent_ButtonPauseExtraWeakClick(object sender, EventArgs e)
         {
-            this.AddPause("[pause x-weak]");
+            this.AddPause(Soldevik.StringConstants.PAUSE_EXTRA_WEAK);
         }
 
         private void SelectPauseValueContent_ButtonPauseWeakClick(object sender, EventArgs e)
         {
-            this.AddPause("[pause weak]");
+            this.AddPause(Soldevik.StringConstants.PAUSE_WEAK);
         }
 
         private void SelectPauseValueContent_ButtonPauseMediumClick(object sender, EventArgs e)
         {
-            this.AddPause("[pause medium]");
+            this.AddPause(Soldevik.StringConstants.PAUSE_MEDIUM);
         }
 
         private void SelectPauseValueContent_ButtonPauseStrongClick(object sender, EventArgs e)
         {
-            this.AddPause("[pause strong]");
+            this.AddPause(Soldevik.StringConstants.PAUSE_STRONG);
         }
 
         private void SelectPauseValueContent_ButtonPauseExtraStrongClick(object sender, EventArgs e)
         {
-            this.AddPause("[pause x-strong]");
+            this.AddPause(Soldevik.StringConstants.PAUSE_EXTRA_STRONG);
         }
 
         private void SelectPauseValueContent_ButtonAddCustomPauseClick(object sender, EventArgs e)
@@ -905,7 +905,7 @@ namespace melvebex.Components
             // The pause is inserted as an inline element at the caret. The "Pause" tag marks it
             // apart from ordinary text.
             var pauseInLine = new InlineUIContainer(pauseTextBlock, subBlockControl.SubBlockText.CaretPosition);
-            pauseInLine.Tag = "Pause";
+            pauseInLine.Tag = Soldevik.StringConstants.TAG_PAUSE;
 
             // The caret moves past the pause so that typing continues after it, and focus returns
             // to the text.
