@@ -432,7 +432,7 @@ namespace Soldevik
             // offline.
             if (httpResponse.StatusCode == 0)
             {
-                globals.ToastMessage(ToastMessageLoggingStates.WARN, "No Internet Connection");
+                globals.ToastMessage(ToastMessageLoggingStates.WARN, StringConstants.MSG_INTERNET_UNAVAILABLE);
                 Serilog.Log.Warning("No Internet Connection");
                 return;
             }
@@ -453,8 +453,8 @@ namespace Soldevik
                     globals.TaskPaneControl.Dispatcher.Invoke(() =>
                     {
                         AlertDialogs.ShowMessageDialog(
-                            "Session Expired",
-                            "Session Expired, Please login again",
+                            StringConstants.TITLE_SESSION_EXPIRED,
+                            StringConstants.MSG_SESSION_EXPIRED,
                             () => { globals.NavigationService.NavigateTo(new melvebex.Login.LoginPage()); },
                             null,
                             "OK"

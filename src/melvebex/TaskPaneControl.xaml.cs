@@ -316,7 +316,7 @@ namespace melvebex
         {
             Soldevik.Globals.LOG_FUNCTION();
             BlockControl blockControl = (BlockControl)sender;
-            AlertDialogs.ShowMessageDialog("Warning", StringConstants.MSG_FETCH_SPEAKER_NOTES, async () =>
+            AlertDialogs.ShowMessageDialog(StringConstants.TITLE_WARNING, StringConstants.MSG_FETCH_SPEAKER_NOTES, async () =>
             {
                 Soldevik.Globals globals = CurrentContext.Get();
                 (string slideId, string blockId) = CommonCode.ExtractBlockControlIds(blockControl.Name);

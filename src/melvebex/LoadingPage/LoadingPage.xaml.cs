@@ -164,18 +164,18 @@ namespace melvebex.LoadingPage
                     }
                     else if (accessDeniedException.Message.Contains("Unauthorized"))
                     {
-                        AlertDialogs.ShowMessageDialog("Warning", "You do not have access to this project or the project has been deleted, Please press OK to Delink or Retry to Login Again", CommonCode.HandleResetProject, CommonCode.HandleLogOut, "OK", "Retry");
+                        AlertDialogs.ShowMessageDialog(StringConstants.TITLE_WARNING, StringConstants.MSG_UNAUTHORIZED, CommonCode.HandleResetProject, CommonCode.HandleLogOut, "OK", "Retry");
                     }
                     else
                     {
-                        AlertDialogs.ShowMessageDialog("Warning", accessDeniedException.Message, CommonCode.HandleLogOut);
+                        AlertDialogs.ShowMessageDialog(StringConstants.TITLE_WARNING, accessDeniedException.Message, CommonCode.HandleLogOut);
                     }
                 });
             }
             else
             {
                 Log.Error($"Session Expired = {response.StatusCode}");
-                await Dispatcher.InvokeAsync(() => { AlertDialogs.ShowMessageDialog("Session Expired", "Session Expired, Please login again", CommonCode.HandleLogOut, null, "OK", string.Empty); });
+                await Dispatcher.InvokeAsync(() => { AlertDialogs.ShowMessageDialog(StringConstants.TITLE_SESSION_EXPIRED, StringConstants.MSG_SESSION_EXPIRED, CommonCode.HandleLogOut, null, "OK", string.Empty); });
             }
         }
 
@@ -350,7 +350,7 @@ namespace melvebex.LoadingPage
         {
             Soldevik.Globals.LOG_FUNCTION(nameof(ShowForceUpdate));
             Log.Warning("Update Required");
-            Dispatcher.Invoke(()=> { AlertDialogs.ShowMessageDialog("Update Required", "You are using an older version of this plugin which is no longer supported. Please install the latest version", () => { HandleForceUpdate(); }); });
+            Dispatcher.Invoke(()=> { AlertDialogs.ShowMessageDialog(StringConstants.TITLE_UPDATE_REQUIRED, StringConstants.MSG_UPDATE_REQUIRED, () => { HandleForceUpdate(); }); });
         }
 
         private void HandleForceUpdate()
@@ -368,7 +368,7 @@ namespace melvebex.LoadingPage
             Log.Information("Update Available");
             // "Continue anyway" runs the same ProceedNavigation as an up-to-date build, so
             // declining the update still loads the user and project.
-            Dispatcher.Invoke(() => { AlertDialogs.ShowMessageDialog("Update Available", "A newer version of this app is available on the Microsoft Store", () => { HandleUpdateAvailable(); }, () => { ProceedNavigation(); }, "Update", "Continue anyway"); });
+            Dispatcher.Invoke(() => { AlertDialogs.ShowMessageDialog(StringConstants.TITLE_UPDATE_AVAILABLE, StringConstants.MSG_UPDATE_AVAILABLE, () => { HandleUpdateAvailable(); }, () => { ProceedNavigation(); }, "Update", "Continue anyway"); });
         }
 
         private void HandleUpdateAvailable()

@@ -252,7 +252,7 @@ namespace melvebex.SettingsPage
         private void ShowLogoutDialog()
         {
             Soldevik.Globals.LOG_FUNCTION();
-            AlertDialogs.ShowMessageDialog("Logout", "Are you sure you want to logout?",
+            AlertDialogs.ShowMessageDialog(StringConstants.TITLE_LOGOUT, StringConstants.MSG_LOGOUT,
                 CommonCode.HandleLogOut,
                 () =>
                 {
@@ -267,7 +267,7 @@ namespace melvebex.SettingsPage
         private void ShowWorkspaceSelectionWarningDialog()
         {
             Soldevik.Globals.LOG_FUNCTION();
-            AlertDialogs.ShowMessageDialog("Warning", "If you switch to a different workspace, all the existing block and sub blocks will be deleted, Do you still want to proceed?",
+            AlertDialogs.ShowMessageDialog(StringConstants.TITLE_WARNING, StringConstants.MSG_WORKSPACE_SWITCH,
                 () =>
                 {
                     Log.Information("User confirmed workspace switch");
@@ -288,7 +288,7 @@ namespace melvebex.SettingsPage
         private void ShowResetProjectWarningDialog()
         {
             Soldevik.Globals.LOG_FUNCTION();
-            AlertDialogs.ShowMessageDialog("Warning", "If you proceed, all the existing block and sub blocks will be deleted, Do you still want to proceed?",
+            AlertDialogs.ShowMessageDialog(StringConstants.TITLE_WARNING, StringConstants.MSG_EXISTING_BLOCKS_WILL_BE_DELETED,
                 HandleResetProject,
                 () =>
                 {
