@@ -12,9 +12,9 @@ namespace Soldevik
 {
     public static class HttpClient
     {
-        private static readonly RestClient BaseUrlClient = new RestClient(ServiceUrl("https://voicestudio.example/"));
-        private static readonly RestClient APIClient = new RestClient(ServiceUrl("https://api.voicestudio.example/"));
-        private static readonly RestClient VoiceAPIClient = new RestClient(ServiceUrl("https://voicestudio.example/") + "public-assets/voice/");
+        private static readonly RestClient BaseUrlClient = new RestClient(ServiceUrl(ClientConfig.BASE_URL));
+        private static readonly RestClient APIClient = new RestClient(ServiceUrl(ClientConfig.BASE_API_URL));
+        private static readonly RestClient VoiceAPIClient = new RestClient(ServiceUrl(ClientConfig.BASE_URL) + "public-assets/voice/");
 
         /// <summary>
         /// The setting SOLDEVIK_SERVICE_URL (a root ending in "/"), when set, stands for every
@@ -28,7 +28,7 @@ namespace Soldevik
         public static async Task<HttpResponse> GetPluginVersion()
         {
             SetSecurityProtocol();
-            var request = new RestRequest("/windows/check-ppt-version", Method.Get);
+            var request = new RestRequest(ClientConfig.CHECK_PPT_VERSION, Method.Get);
             var response = await APIClient.ExecuteAsync(request);
             return ExtractResponse(response);
         }
@@ -39,9 +39,9 @@ namespace Soldevik
 
             var client = new RestClient(ServiceUrl("https://securetoken.googleapis.com/"));
             var request = new RestRequest(ClientConfig.FIREBASE_TOKEN_PATH, Method.Post);
-            request.AddQueryParameter("key", "YOUR_API_KEY");
-            request.AddQueryParameter("grant_type", "refresh_token");
-            request.AddQueryParameter("refresh_token", refreshToken ?? "");
+            request.AddQueryParameter(StringConstants.KEY, "YOUR_API_KEY");
+            request.AddQueryParameter(StringConstants.GRANT_TYPE, StringConstants.REFRESH_TOKEN);
+            request.AddQueryParameter(StringConstants.REFRESH_TOKEN, refreshToken ?? "");
             var response = client.Execute(request);
             HttpStatusCode statusCode = HttpStatusCode.OK;
             if (response.StatusCode == statusCode)
@@ -101,9 +101,9 @@ namespace Soldevik
             SetSecurityProtocol();
 
             //API Request
-            var request = new RestRequest("generic/user/state", Method.Get);
-            request.AddHeader("Origin", "WINDOWS_PLUGIN");
-            request.AddHeader("idToken", idToken ?? "");
+            var request = new RestRequest(ClientConfig.USER_STATE_PATH, Method.Get);
+            request.AddHeader(StringConstants.ORIGIN, ClientConfig.WINDOWS_PLUGIN);
+            request.AddHeader(StringConstants.IDTOKEN, idToken ?? "");
             var response = await APIClient.ExecuteAsync(request);
             return ExtractResponse(response);
         }
@@ -113,9 +113,9 @@ namespace Soldevik
             SetSecurityProtocol();
 
             //API Request
-            var request = new RestRequest("generic/list-workspaces", Method.Get);
-            request.AddHeader("Origin", "WINDOWS_PLUGIN");
-            request.AddHeader("idToken", idToken ?? "");
+            var request = new RestRequest(ClientConfig.LIST_WORKSPACES_PATH, Method.Get);
+            request.AddHeader(StringConstants.ORIGIN, ClientConfig.WINDOWS_PLUGIN);
+            request.AddHeader(StringConstants.IDTOKEN, idToken ?? "");
             var response = await APIClient.ExecuteAsync(request);
             return ExtractResponse(response);
         }
@@ -126,8 +126,8 @@ namespace Soldevik
 
             //API Request
             var request = new RestRequest($"Prod/project/{projectId}/check-pronunciation/{voiceId}", Method.Post);
-            request.AddHeader("Origin", "WINDOWS_PLUGIN");
-            request.AddHeader("idToken", idToken ?? "");
+            request.AddHeader(StringConstants.ORIGIN, ClientConfig.WINDOWS_PLUGIN);
+            request.AddHeader(StringConstants.IDTOKEN, idToken ?? "");
             request.AddJsonBody(requestBody);
             var response = await BaseUrlClient.ExecuteAsync(request, cancellationToken);
             return ExtractResponse(response);
@@ -139,8 +139,8 @@ namespace Soldevik
 
             //API Request
             var request = new RestRequest(ClientConfig.PROD_PPT_PROJECT_PATH + projectId, Method.Post);
-            request.AddHeader("idToken", $"{idToken}");
-            request.AddHeader("workspaceId", workspaceId ?? "");
+            request.AddHeader(StringConstants.IDTOKEN, $"{idToken}");
+            request.AddHeader(StringConstants.WORKSPACE_ID, workspaceId ?? "");
             request.AddJsonBody("\"" + filename + "\"");
             var response = await BaseUrlClient.ExecuteAsync(request);
             return ExtractResponse(response);
@@ -152,8 +152,8 @@ namespace Soldevik
 
             //API Request
             var request = new RestRequest(ClientConfig.PPT_STATE_PATH, Method.Post);
-            request.AddHeader("idToken", $"{idToken}");
-            request.AddHeader("workspaceId", workspaceId ?? "");
+            request.AddHeader(StringConstants.IDTOKEN, $"{idToken}");
+            request.AddHeader(StringConstants.WORKSPACE_ID, workspaceId ?? "");
             var response = await BaseUrlClient.ExecuteAsync(request);
             return ExtractResponse(response);
         }
@@ -164,9 +164,9 @@ namespace Soldevik
 
             //API Request
             var request = new RestRequest($"/Prod/v2/project/{projectId}/sync-sub-block-properties", Method.Post);
-            request.AddHeader("Origin", "WINDOWS_PLUGIN");
-            request.AddHeader("idToken", idToken ?? "");
-            request.AddHeader("workspaceId", workspaceId ?? "");
+            request.AddHeader(StringConstants.ORIGIN, ClientConfig.WINDOWS_PLUGIN);
+            request.AddHeader(StringConstants.IDTOKEN, idToken ?? "");
+            request.AddHeader(StringConstants.WORKSPACE_ID, workspaceId ?? "");
             request.AddJsonBody(requestBody);
             var response = await BaseUrlClient.ExecuteAsync(request);
             return ExtractResponse(response);
@@ -178,9 +178,9 @@ namespace Soldevik
 
             //API Request
             var request = new RestRequest($"/Prod/v2/project/{projectId}/sync-sub-block-order", Method.Post);
-            request.AddHeader("Origin", "WINDOWS_PLUGIN");
-            request.AddHeader("idToken", idToken ?? "");
-            request.AddHeader("workspaceId", workspaceId ?? "");
+            request.AddHeader(StringConstants.ORIGIN, ClientConfig.WINDOWS_PLUGIN);
+            request.AddHeader(StringConstants.IDTOKEN, idToken ?? "");
+            request.AddHeader(StringConstants.WORKSPACE_ID, workspaceId ?? "");
             request.AddJsonBody(requestBody);
             var response = await BaseUrlClient.ExecuteAsync(request);
             return ExtractResponse(response);
@@ -192,9 +192,9 @@ namespace Soldevik
 
             //API Request
             var request = new RestRequest($"/Prod/v2/project/{projectId}/sync-order/BLOCK", Method.Post);
-            request.AddHeader("Origin", "WINDOWS_PLUGIN");
-            request.AddHeader("idToken", idToken ?? "");
-            request.AddHeader("workspaceId", workspaceId ?? "");
+            request.AddHeader(StringConstants.ORIGIN, ClientConfig.WINDOWS_PLUGIN);
+            request.AddHeader(StringConstants.IDTOKEN, idToken ?? "");
+            request.AddHeader(StringConstants.WORKSPACE_ID, workspaceId ?? "");
             request.AddJsonBody(requestBody);
             var response = await BaseUrlClient.ExecuteAsync(request);
             return ExtractResponse(response);
@@ -206,9 +206,9 @@ namespace Soldevik
 
             //API Request
             var request = new RestRequest($"/Prod/v2/project/{projectId}/sync-block-properties", Method.Post);
-            request.AddHeader("Origin", "WINDOWS_PLUGIN");
-            request.AddHeader("idToken", idToken ?? "");
-            request.AddHeader("workspaceId", workspaceId ?? "");
+            request.AddHeader(StringConstants.ORIGIN, ClientConfig.WINDOWS_PLUGIN);
+            request.AddHeader(StringConstants.IDTOKEN, idToken ?? "");
+            request.AddHeader(StringConstants.WORKSPACE_ID, workspaceId ?? "");
             request.AddJsonBody(requestBody);
             var response = await BaseUrlClient.ExecuteAsync(request);
             return ExtractResponse(response);
@@ -221,9 +221,9 @@ namespace Soldevik
             //API Request
             var request = new RestRequest($"/Prod/v2/pronunciation/suggest/{voiceId}", Method.Get);
             request.AddQueryParameter("word", word);
-            request.AddHeader("Origin", "WINDOWS_PLUGIN");
-            request.AddHeader("idToken", idToken ?? "");
-            request.AddHeader("workspaceId", workspaceId ?? "");
+            request.AddHeader(StringConstants.ORIGIN, ClientConfig.WINDOWS_PLUGIN);
+            request.AddHeader(StringConstants.IDTOKEN, idToken ?? "");
+            request.AddHeader(StringConstants.WORKSPACE_ID, workspaceId ?? "");
             var response = await BaseUrlClient.ExecuteAsync(request);
             return ExtractResponse(response);
         }
@@ -234,8 +234,8 @@ namespace Soldevik
 
             //API Request
             var request = new RestRequest($"generic/user/voices/{workspaceId}", Method.Get);
-            request.AddHeader("Origin", "WINDOWS_PLUGIN");
-            request.AddHeader("idToken", idToken ?? "");
+            request.AddHeader(StringConstants.ORIGIN, ClientConfig.WINDOWS_PLUGIN);
+            request.AddHeader(StringConstants.IDTOKEN, idToken ?? "");
             var response = await APIClient.ExecuteAsync(request);
             return ExtractResponse(response);
         }
@@ -246,9 +246,9 @@ namespace Soldevik
 
             //API Request
             var request = new RestRequest($"/Prod/v2/project/{projectId}/render-sub-blocks", Method.Post);
-            request.AddHeader("Origin", "WINDOWS_PLUGIN");
-            request.AddHeader("idToken", idToken ?? "");
-            request.AddHeader("workspaceId", workspaceId ?? "");
+            request.AddHeader(StringConstants.ORIGIN, ClientConfig.WINDOWS_PLUGIN);
+            request.AddHeader(StringConstants.IDTOKEN, idToken ?? "");
+            request.AddHeader(StringConstants.WORKSPACE_ID, workspaceId ?? "");
             request.AddJsonBody(requestBody);
             var response = await BaseUrlClient.ExecuteAsync(request, cancellationToken);
             return ExtractResponse(response);
@@ -260,9 +260,9 @@ namespace Soldevik
 
             //API Request
             var request = new RestRequest($"/Prod/v2/project//{projectId}/render-sub-blocks-status", Method.Post);
-            request.AddHeader("Origin", "WINDOWS_PLUGIN");
-            request.AddHeader("idToken", idToken ?? "");
-            request.AddHeader("workspaceId", workspaceId ?? "");
+            request.AddHeader(StringConstants.ORIGIN, ClientConfig.WINDOWS_PLUGIN);
+            request.AddHeader(StringConstants.IDTOKEN, idToken ?? "");
+            request.AddHeader(StringConstants.WORKSPACE_ID, workspaceId ?? "");
             request.AddJsonBody(requestBody);
             var response = await BaseUrlClient.ExecuteAsync(request, cancellationToken);
             return ExtractResponse(response);
@@ -274,9 +274,9 @@ namespace Soldevik
 
             //API Request
             var request = new RestRequest(ClientConfig.PRONUNCIATION_SYNC_PATH, Method.Post);
-            request.AddHeader("Origin", "WINDOWS_PLUGIN");
-            request.AddHeader("idToken", idToken ?? "");
-            request.AddHeader("workspaceId", workspaceId ?? "");
+            request.AddHeader(StringConstants.ORIGIN, ClientConfig.WINDOWS_PLUGIN);
+            request.AddHeader(StringConstants.IDTOKEN, idToken ?? "");
+            request.AddHeader(StringConstants.WORKSPACE_ID, workspaceId ?? "");
             request.AddJsonBody(requestBody);
             var response = await BaseUrlClient.ExecuteAsync(request);
             return ExtractResponse(response);
@@ -288,9 +288,9 @@ namespace Soldevik
 
             //API Request
             var request = new RestRequest(ClientConfig.PRONUNCIATION_LIBRARY_PATH, Method.Get);
-            request.AddHeader("Origin", "WINDOWS_PLUGIN");
-            request.AddHeader("idToken", idToken ?? "");
-            request.AddHeader("workspaceId", workspaceId ?? "");
+            request.AddHeader(StringConstants.ORIGIN, ClientConfig.WINDOWS_PLUGIN);
+            request.AddHeader(StringConstants.IDTOKEN, idToken ?? "");
+            request.AddHeader(StringConstants.WORKSPACE_ID, workspaceId ?? "");
             var response = await BaseUrlClient.ExecuteAsync(request);
             return ExtractResponse(response);
         }
@@ -301,9 +301,9 @@ namespace Soldevik
 
             //API Request
             var request = new RestRequest($"/Prod/project/{projectId}/save-pronunciations-bulk", Method.Post);
-            request.AddHeader("Origin", "WINDOWS_PLUGIN");
-            request.AddHeader("idToken", idToken ?? "");
-            request.AddHeader("workspaceId", workspaceId ?? "");
+            request.AddHeader(StringConstants.ORIGIN, ClientConfig.WINDOWS_PLUGIN);
+            request.AddHeader(StringConstants.IDTOKEN, idToken ?? "");
+            request.AddHeader(StringConstants.WORKSPACE_ID, workspaceId ?? "");
             request.AddJsonBody(requestBody);
             var response = await BaseUrlClient.ExecuteAsync(request);
             return ExtractResponse(response);
@@ -315,9 +315,9 @@ namespace Soldevik
 
             //API Request
             var request = new RestRequest($"/Prod/project/{projectId}/export-transcription-file", Method.Post);
-            request.AddHeader("Origin", "WINDOWS_PLUGIN");
-            request.AddHeader("idToken", idToken ?? "");
-            request.AddHeader("workspaceId", workspaceId ?? "");
+            request.AddHeader(StringConstants.ORIGIN, ClientConfig.WINDOWS_PLUGIN);
+            request.AddHeader(StringConstants.IDTOKEN, idToken ?? "");
+            request.AddHeader(StringConstants.WORKSPACE_ID, workspaceId ?? "");
             request.AddJsonBody(requestBody);
             var response = await BaseUrlClient.ExecuteAsync(request);
             return ExtractResponse(response);
@@ -329,9 +329,9 @@ namespace Soldevik
 
             //API Request
             var request = new RestRequest($"/Prod/project/{projectId}/export-text-file-status/{taskId}", Method.Get);
-            request.AddHeader("Origin", "WINDOWS_PLUGIN");
-            request.AddHeader("idToken", idToken ?? "");
-            request.AddHeader("workspaceId", workspaceId ?? "");
+            request.AddHeader(StringConstants.ORIGIN, ClientConfig.WINDOWS_PLUGIN);
+            request.AddHeader(StringConstants.IDTOKEN, idToken ?? "");
+            request.AddHeader(StringConstants.WORKSPACE_ID, workspaceId ?? "");
             var response = await BaseUrlClient.ExecuteAsync(request);
             return ExtractResponse(response);
         }
@@ -342,9 +342,9 @@ namespace Soldevik
 
             //API Request
             var request = new RestRequest("/generic/send-event", Method.Post);
-            request.AddHeader("idToken", idToken ?? "");
-            request.AddHeader("Origin", "WINDOWS_PLUGIN");
-            request.AddHeader("workspaceId", workspaceId ?? "");
+            request.AddHeader(StringConstants.IDTOKEN, idToken ?? "");
+            request.AddHeader(StringConstants.ORIGIN, ClientConfig.WINDOWS_PLUGIN);
+            request.AddHeader(StringConstants.WORKSPACE_ID, workspaceId ?? "");
             request.AddJsonBody(requestBody);
             var response = await APIClient.ExecuteAsync(request);
             return ExtractResponse(response);
