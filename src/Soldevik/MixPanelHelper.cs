@@ -22,12 +22,12 @@ namespace Soldevik
             // property lists throws ArgumentException at build time.
             MixPanelRequest mixPanelRequest = new MixPanelRequest()
             {
-                EventName = "Change Workspace Start",
+                EventName = StringConstants.MPE_CHANGE_WORKSPACE_START,
                 Uid = globalContext.MPEUserDetails.UID,
                 Props = new Dictionary<string, string>{
-                    {"source", "Powerpoint"},
-                    {"medium", "Addon"},
-                    {"Entry point", entryPoint}
+                    {StringConstants.MPE_SOURCE, StringConstants.MPE_SOURCE_VALUE},
+                    {StringConstants.MPE_MEDIUM, StringConstants.MPE_MEDIUM_VALUE},
+                    {StringConstants.MPE_ENTRY_POINT, entryPoint}
                 }
             };
             return mixPanelRequest;
@@ -37,14 +37,14 @@ namespace Soldevik
             Globals globalContext = CurrentContext.Get();
             MixPanelRequest mixPanelRequest = new MixPanelRequest()
             {
-                EventName = "Change Workspace Success",
+                EventName = StringConstants.MPE_CHANGE_WORKSPACE_SUCCESS,
                 Uid = globalContext.MPEUserDetails.UID,
                 Props = new Dictionary<string, string>{
-                    {"source", "Powerpoint"},
-                    {"medium", "Addon"},
-                    {"Entry point", entryPoint},
-                    {"Plan", globalContext.MPEUserDetails.Plan},
-                    {"Plan Type", globalContext.MPEUserDetails.PlanType}
+                    {StringConstants.MPE_SOURCE, StringConstants.MPE_SOURCE_VALUE},
+                    {StringConstants.MPE_MEDIUM, StringConstants.MPE_MEDIUM_VALUE},
+                    {StringConstants.MPE_ENTRY_POINT, entryPoint},
+                    {StringConstants.MPE_PLAN, globalContext.MPEUserDetails.Plan},
+                    {StringConstants.MPE_PLAN_TYPE, globalContext.MPEUserDetails.PlanType}
                 }
             };
             return mixPanelRequest;
@@ -57,16 +57,16 @@ namespace Soldevik
             Globals globalContext = CurrentContext.Get();
             MixPanelRequest mixPanelRequest = new MixPanelRequest()
             {
-                EventName = "Fetch Speaker Notes Action",
+                EventName = StringConstants.MPE_FETCH_SPEAKER_NOTES,
                 Uid = globalContext.MPEUserDetails.UID,
                 Props = new Dictionary<string, string>{
-                    {"source", "Powerpoint"},
-                    {"medium", "Addon"},
-                    {"Plan", globalContext.MPEUserDetails.Plan},
-                    {"Plan Type", globalContext.MPEUserDetails.PlanType},
-                    {"Value", value},
-                    {"Entry point", entryPoint},
-                    {"workspaceId", globalContext.MPEUserDetails.WorkspaceID}
+                    {StringConstants.MPE_SOURCE, StringConstants.MPE_SOURCE_VALUE},
+                    {StringConstants.MPE_MEDIUM, StringConstants.MPE_MEDIUM_VALUE},
+                    {StringConstants.MPE_PLAN, globalContext.MPEUserDetails.Plan},
+                    {StringConstants.MPE_PLAN_TYPE, globalContext.MPEUserDetails.PlanType},
+                    {StringConstants.MPE_VALUE, value},
+                    {StringConstants.MPE_ENTRY_POINT, entryPoint},
+                    {StringConstants.MPE_WORKSPACEID, globalContext.MPEUserDetails.WorkspaceID}
                 }
             };
             return mixPanelRequest;
@@ -76,13 +76,13 @@ namespace Soldevik
             Globals globalContext = CurrentContext.Get();
             MixPanelRequest mixPanelRequest = new MixPanelRequest()
             {
-                EventName = "Add Block",
+                EventName = StringConstants.MPE_ADD_BLOCK,
                 Uid = globalContext.MPEUserDetails.UID,
                 Props = new Dictionary<string, string>{
-                    {"source", "Powerpoint"},
-                    {"medium", "Addon"},
-                    {"Plan", globalContext.MPEUserDetails.Plan},
-                    {"Plan Type", globalContext.MPEUserDetails.PlanType}
+                    {StringConstants.MPE_SOURCE, StringConstants.MPE_SOURCE_VALUE},
+                    {StringConstants.MPE_MEDIUM, StringConstants.MPE_MEDIUM_VALUE},
+                    {StringConstants.MPE_PLAN, globalContext.MPEUserDetails.Plan},
+                    {StringConstants.MPE_PLAN_TYPE, globalContext.MPEUserDetails.PlanType}
                 }
             };
             return mixPanelRequest;
@@ -92,13 +92,13 @@ namespace Soldevik
             Globals globalContext = CurrentContext.Get();
             MixPanelRequest mixPanelRequest = new MixPanelRequest()
             {
-                EventName = "Voice Selection Start",
+                EventName = StringConstants.MPE_VOICE_SELECTION_START,
                 Uid = globalContext.MPEUserDetails.UID,
                 Props = new Dictionary<string, string>{
-                    {"source", "Powerpoint"},
-                    {"medium", "Addon"},
-                    {"Plan", globalContext.MPEUserDetails.Plan},
-                    {"Plan Type", globalContext.MPEUserDetails.PlanType}
+                    {StringConstants.MPE_SOURCE, StringConstants.MPE_SOURCE_VALUE},
+                    {StringConstants.MPE_MEDIUM, StringConstants.MPE_MEDIUM_VALUE},
+                    {StringConstants.MPE_PLAN, globalContext.MPEUserDetails.Plan},
+                    {StringConstants.MPE_PLAN_TYPE, globalContext.MPEUserDetails.PlanType}
                 }
             };
             return mixPanelRequest;
@@ -112,21 +112,21 @@ namespace Soldevik
             Globals globalContext = CurrentContext.Get();
             MixPanelRequest mixPanelRequest = new MixPanelRequest()
             {
-                EventName = "Voice Selection Success",
+                EventName = StringConstants.MPE_VOICE_SELECTION_SUCCESS,
                 Uid = globalContext.MPEUserDetails.UID,
                 Props = new Dictionary<string, string>{
-                    {"source", "Powerpoint"},
-                    {"medium", "Addon"},
-                    {"Plan", globalContext.MPEUserDetails.Plan},
-                    {"Plan Type", globalContext.MPEUserDetails.PlanType},
-                    {"Voice Age Group", voice.AgeGroup},
-                    {"Voice Gender", voice.Gender},
-                    {"Voice Grid Column", col.ToString()},
-                    {"Voice Grid Row", row.ToString()},
-                    {"Voice Language", voice.Language},
-                    {"Voice Level", level},
-                    {"Voice Name", voice.VoiceName},
-                    {"style", style}
+                    {StringConstants.MPE_SOURCE, StringConstants.MPE_SOURCE_VALUE},
+                    {StringConstants.MPE_MEDIUM, StringConstants.MPE_MEDIUM_VALUE},
+                    {StringConstants.MPE_PLAN, globalContext.MPEUserDetails.Plan},
+                    {StringConstants.MPE_PLAN_TYPE, globalContext.MPEUserDetails.PlanType},
+                    {StringConstants.MPE_VOICE_AGE_GROUP, voice.AgeGroup},
+                    {StringConstants.MPE_VOICE_GENDER, voice.Gender},
+                    {StringConstants.MPE_VOICE_GRID_COLUMN, col.ToString()},
+                    {StringConstants.MPE_VOICE_GRID_ROW, row.ToString()},
+                    {StringConstants.MPE_VOICE_LANGUAGE, voice.Language},
+                    {StringConstants.MPE_VOICE_LEVEL, level},
+                    {StringConstants.MPE_VOICE_NAME, voice.VoiceName},
+                    {StringConstants.MPE_STYLE, style}
                 }
             };
             return mixPanelRequest;
@@ -140,19 +140,19 @@ namespace Soldevik
             Globals globalContext = CurrentContext.Get();
             MixPanelRequest mixPanelRequest = new MixPanelRequest()
             {
-                EventName = "Voice Try",
+                EventName = StringConstants.MPE_VOICE_TRY,
                 Uid = globalContext.MPEUserDetails.UID,
                 Props = new Dictionary<string, string>{
-                    {"source", "Powerpoint"},
-                    {"medium", "Addon"},
-                    {"Plan", globalContext.MPEUserDetails.Plan},
-                    {"Plan Type", globalContext.MPEUserDetails.PlanType},
-                    {"Voice Age Group", voice.AgeGroup},
-                    {"Voice Gender", voice.Gender},
-                    {"Voice Grid Column", col.ToString()},
-                    {"Voice Grid Row", row.ToString()},
-                    {"Voice Language", voice.Language},
-                    {"Voice Name", voice.VoiceName}
+                    {StringConstants.MPE_SOURCE, StringConstants.MPE_SOURCE_VALUE},
+                    {StringConstants.MPE_MEDIUM, StringConstants.MPE_MEDIUM_VALUE},
+                    {StringConstants.MPE_PLAN, globalContext.MPEUserDetails.Plan},
+                    {StringConstants.MPE_PLAN_TYPE, globalContext.MPEUserDetails.PlanType},
+                    {StringConstants.MPE_VOICE_AGE_GROUP, voice.AgeGroup},
+                    {StringConstants.MPE_VOICE_GENDER, voice.Gender},
+                    {StringConstants.MPE_VOICE_GRID_COLUMN, col.ToString()},
+                    {StringConstants.MPE_VOICE_GRID_ROW, row.ToString()},
+                    {StringConstants.MPE_VOICE_LANGUAGE, voice.Language},
+                    {StringConstants.MPE_VOICE_NAME, voice.VoiceName}
                 }
             };
             return mixPanelRequest;
@@ -163,18 +163,18 @@ namespace Soldevik
             Globals globalContext = CurrentContext.Get();
             MixPanelRequest mixPanelRequest = new MixPanelRequest()
             {
-                EventName = "Speed Start",
+                EventName = StringConstants.MPE_SPEED_START,
                 Uid = globalContext.MPEUserDetails.UID,
                 Props = new Dictionary<string, string>{
-                    {"source", "Powerpoint"},
-                    {"medium", "Addon"},
-                    {"Plan", globalContext.MPEUserDetails.Plan},
-                    {"Plan Type", globalContext.MPEUserDetails.PlanType},
-                    {"Voice Age Group", voice.AgeGroup},
-                    {"Voice Gender", voice.Gender},
-                    {"Voice Language", voice.Language},
-                    {"Voice Name", voice.VoiceName},
-                    {"style", style}
+                    {StringConstants.MPE_SOURCE, StringConstants.MPE_SOURCE_VALUE},
+                    {StringConstants.MPE_MEDIUM, StringConstants.MPE_MEDIUM_VALUE},
+                    {StringConstants.MPE_PLAN, globalContext.MPEUserDetails.Plan},
+                    {StringConstants.MPE_PLAN_TYPE, globalContext.MPEUserDetails.PlanType},
+                    {StringConstants.MPE_VOICE_AGE_GROUP, voice.AgeGroup},
+                    {StringConstants.MPE_VOICE_GENDER, voice.Gender},
+                    {StringConstants.MPE_VOICE_LANGUAGE, voice.Language},
+                    {StringConstants.MPE_VOICE_NAME, voice.VoiceName},
+                    {StringConstants.MPE_STYLE, style}
                 }
             };
             return mixPanelRequest;
@@ -186,19 +186,19 @@ namespace Soldevik
             Globals globalContext = CurrentContext.Get();
             MixPanelRequest mixPanelRequest = new MixPanelRequest()
             {
-                EventName = "Speed Success",
+                EventName = StringConstants.MPE_SPEED_SUCCESS,
                 Uid = globalContext.MPEUserDetails.UID,
                 Props = new Dictionary<string, string>{
-                    {"source", "Powerpoint"},
-                    {"medium", "Addon"},
-                    {"Plan", globalContext.MPEUserDetails.Plan},
-                    {"Plan Type", globalContext.MPEUserDetails.PlanType},
-                    {"Voice Age Group", voice.AgeGroup},
-                    {"Voice Gender", voice.Gender},
-                    {"Voice Language", voice.Language},
-                    {"Voice Name", voice.VoiceName},
-                    {"style", style},
-                    {"Value", value}
+                    {StringConstants.MPE_SOURCE, StringConstants.MPE_SOURCE_VALUE},
+                    {StringConstants.MPE_MEDIUM, StringConstants.MPE_MEDIUM_VALUE},
+                    {StringConstants.MPE_PLAN, globalContext.MPEUserDetails.Plan},
+                    {StringConstants.MPE_PLAN_TYPE, globalContext.MPEUserDetails.PlanType},
+                    {StringConstants.MPE_VOICE_AGE_GROUP, voice.AgeGroup},
+                    {StringConstants.MPE_VOICE_GENDER, voice.Gender},
+                    {StringConstants.MPE_VOICE_LANGUAGE, voice.Language},
+                    {StringConstants.MPE_VOICE_NAME, voice.VoiceName},
+                    {StringConstants.MPE_STYLE, style},
+                    {StringConstants.MPE_VALUE, value}
                 }
             };
             return mixPanelRequest;
@@ -208,18 +208,18 @@ namespace Soldevik
             Globals globalContext = CurrentContext.Get();
             MixPanelRequest mixPanelRequest = new MixPanelRequest()
             {
-                EventName = "Pitch Change Start",
+                EventName = StringConstants.MPE_PITCH_CHANGE_START,
                 Uid = globalContext.MPEUserDetails.UID,
                 Props = new Dictionary<string, string>{
-                    {"source", "Powerpoint"},
-                    {"medium", "Addon"},
-                    {"Plan", globalContext.MPEUserDetails.Plan},
-                    {"Plan Type", globalContext.MPEUserDetails.PlanType},
-                    {"Voice Age Group", voice.AgeGroup},
-                    {"Voice Gender", voice.Gender},
-                    {"Voice Language", voice.Language},
-                    {"Voice Name", voice.VoiceName},
-                    {"style", style}
+                    {StringConstants.MPE_SOURCE, StringConstants.MPE_SOURCE_VALUE},
+                    {StringConstants.MPE_MEDIUM, StringConstants.MPE_MEDIUM_VALUE},
+                    {StringConstants.MPE_PLAN, globalContext.MPEUserDetails.Plan},
+                    {StringConstants.MPE_PLAN_TYPE, globalContext.MPEUserDetails.PlanType},
+                    {StringConstants.MPE_VOICE_AGE_GROUP, voice.AgeGroup},
+                    {StringConstants.MPE_VOICE_GENDER, voice.Gender},
+                    {StringConstants.MPE_VOICE_LANGUAGE, voice.Language},
+                    {StringConstants.MPE_VOICE_NAME, voice.VoiceName},
+                    {StringConstants.MPE_STYLE, style}
                 }
             };
             return mixPanelRequest;
@@ -228,19 +228,19 @@ namespace Soldevik
             Globals globalContext = CurrentContext.Get();
             MixPanelRequest mixPanelRequest = new MixPanelRequest()
             {
-                EventName = "Pitch Change Success",
+                EventName = StringConstants.MPE_PITCH_CHANGE_SUCCESS,
                 Uid = globalContext.MPEUserDetails.UID,
                 Props = new Dictionary<string, string>{
-                    {"source", "Powerpoint"},
-                    {"medium", "Addon"},
-                    {"Plan", globalContext.MPEUserDetails.Plan},
-                    {"Plan Type", globalContext.MPEUserDetails.PlanType},
-                    {"Voice Age Group", voice.AgeGroup},
-                    {"Voice Gender", voice.Gender},
-                    {"Voice Language", voice.Language},
-                    {"Voice Name", voice.VoiceName},
-                    {"style", style},
-                    {"Value", value}
+                    {StringConstants.MPE_SOURCE, StringConstants.MPE_SOURCE_VALUE},
+                    {StringConstants.MPE_MEDIUM, StringConstants.MPE_MEDIUM_VALUE},
+                    {StringConstants.MPE_PLAN, globalContext.MPEUserDetails.Plan},
+                    {StringConstants.MPE_PLAN_TYPE, globalContext.MPEUserDetails.PlanType},
+                    {StringConstants.MPE_VOICE_AGE_GROUP, voice.AgeGroup},
+                    {StringConstants.MPE_VOICE_GENDER, voice.Gender},
+                    {StringConstants.MPE_VOICE_LANGUAGE, voice.Language},
+                    {StringConstants.MPE_VOICE_NAME, voice.VoiceName},
+                    {StringConstants.MPE_STYLE, style},
+                    {StringConstants.MPE_VALUE, value}
                 }
             };
             return mixPanelRequest;
@@ -250,13 +250,13 @@ namespace Soldevik
             Globals globalContext = CurrentContext.Get();
             MixPanelRequest mixPanelRequest = new MixPanelRequest()
             {
-                EventName = "Voice Search Clicked",
+                EventName = StringConstants.MPE_VOICE_SEARCH_CLICKED,
                 Uid = globalContext.MPEUserDetails.UID,
                 Props = new Dictionary<string, string>{
-                    {"source", "Powerpoint"},
-                    {"medium", "Addon"},
-                    {"Plan", globalContext.MPEUserDetails.Plan},
-                    {"Plan Type", globalContext.MPEUserDetails.PlanType}
+                    {StringConstants.MPE_SOURCE, StringConstants.MPE_SOURCE_VALUE},
+                    {StringConstants.MPE_MEDIUM, StringConstants.MPE_MEDIUM_VALUE},
+                    {StringConstants.MPE_PLAN, globalContext.MPEUserDetails.Plan},
+                    {StringConstants.MPE_PLAN_TYPE, globalContext.MPEUserDetails.PlanType}
                 }
             };
             return mixPanelRequest;
@@ -266,13 +266,13 @@ namespace Soldevik
             Globals globalContext = CurrentContext.Get();
             MixPanelRequest mixPanelRequest = new MixPanelRequest()
             {
-                EventName = "Voice Search Start",
+                EventName = StringConstants.MPE_VOICE_SEARCH_START,
                 Uid = globalContext.MPEUserDetails.UID,
                 Props = new Dictionary<string, string>{
-                    {"source", "Powerpoint"},
-                    {"medium", "Addon"},
-                    {"Plan", globalContext.MPEUserDetails.Plan},
-                    {"Plan Type", globalContext.MPEUserDetails.PlanType}
+                    {StringConstants.MPE_SOURCE, StringConstants.MPE_SOURCE_VALUE},
+                    {StringConstants.MPE_MEDIUM, StringConstants.MPE_MEDIUM_VALUE},
+                    {StringConstants.MPE_PLAN, globalContext.MPEUserDetails.Plan},
+                    {StringConstants.MPE_PLAN_TYPE, globalContext.MPEUserDetails.PlanType}
                 }
             };
             return mixPanelRequest;
@@ -282,14 +282,14 @@ namespace Soldevik
             Globals globalContext = CurrentContext.Get();
             MixPanelRequest mixPanelRequest = new MixPanelRequest()
             {
-                EventName = "Voice Search Success",
+                EventName = StringConstants.MPE_VOICE_SEARCH_SUCCESS,
                 Uid = globalContext.MPEUserDetails.UID,
                 Props = new Dictionary<string, string>{
-                    {"source", "Powerpoint"},
-                    {"medium", "Addon"},
-                    {"Plan", globalContext.MPEUserDetails.Plan},
-                    {"Plan Type", globalContext.MPEUserDetails.PlanType},
-                    {"query", query}
+                    {StringConstants.MPE_SOURCE, StringConstants.MPE_SOURCE_VALUE},
+                    {StringConstants.MPE_MEDIUM, StringConstants.MPE_MEDIUM_VALUE},
+                    {StringConstants.MPE_PLAN, globalContext.MPEUserDetails.Plan},
+                    {StringConstants.MPE_PLAN_TYPE, globalContext.MPEUserDetails.PlanType},
+                    {StringConstants.MPE_QUERY, query}
                 }
             };
             return mixPanelRequest;
@@ -299,14 +299,14 @@ namespace Soldevik
             Globals globalContext = CurrentContext.Get();
             MixPanelRequest mixPanelRequest = new MixPanelRequest()
             {
-                EventName = "Style Start",
+                EventName = StringConstants.MPE_STYLE_START,
                 Uid = globalContext.MPEUserDetails.UID,
                 Props = new Dictionary<string, string>{
-                    {"source", "Powerpoint"},
-                    {"medium", "Addon"},
-                    {"Plan", globalContext.MPEUserDetails.Plan},
-                    {"Plan Type", globalContext.MPEUserDetails.PlanType},
-                    {"Voice Name", voiceName}
+                    {StringConstants.MPE_SOURCE, StringConstants.MPE_SOURCE_VALUE},
+                    {StringConstants.MPE_MEDIUM, StringConstants.MPE_MEDIUM_VALUE},
+                    {StringConstants.MPE_PLAN, globalContext.MPEUserDetails.Plan},
+                    {StringConstants.MPE_PLAN_TYPE, globalContext.MPEUserDetails.PlanType},
+                    {StringConstants.MPE_VOICE_NAME, voiceName}
                 }
             };
             return mixPanelRequest;
@@ -316,15 +316,15 @@ namespace Soldevik
             Globals globalContext = CurrentContext.Get();
             MixPanelRequest mixPanelRequest = new MixPanelRequest()
             {
-                EventName = "Style Success",
+                EventName = StringConstants.MPE_STYLE_SUCCESS,
                 Uid = globalContext.MPEUserDetails.UID,
                 Props = new Dictionary<string, string>{
-                    {"source", "Powerpoint"},
-                    {"medium", "Addon"},
-                    {"Plan", globalContext.MPEUserDetails.Plan},
-                    {"Plan Type", globalContext.MPEUserDetails.PlanType},
-                    {"Voice Name", voiceName},
-                    {"style", style}
+                    {StringConstants.MPE_SOURCE, StringConstants.MPE_SOURCE_VALUE},
+                    {StringConstants.MPE_MEDIUM, StringConstants.MPE_MEDIUM_VALUE},
+                    {StringConstants.MPE_PLAN, globalContext.MPEUserDetails.Plan},
+                    {StringConstants.MPE_PLAN_TYPE, globalContext.MPEUserDetails.PlanType},
+                    {StringConstants.MPE_VOICE_NAME, voiceName},
+                    {StringConstants.MPE_STYLE, style}
                 }
             };
             return mixPanelRequest;
@@ -339,25 +339,25 @@ namespace Soldevik
             Globals globalContext = CurrentContext.Get();
             MixPanelRequest mixPanelRequest = new MixPanelRequest()
             {
-                EventName = "Generate Audio",
+                EventName = StringConstants.MPE_GENERATE_AUDIO,
                 Uid = globalContext.MPEUserDetails.UID,
                 Props = new Dictionary<string, string>{
-                    {"source", "Powerpoint"},
-                    {"medium", "Addon"},
-                    {"Plan", globalContext.MPEUserDetails.Plan},
-                    {"Plan Type", globalContext.MPEUserDetails.PlanType},
-                    {"Voice Language", textToSpeech.Language},
-                    {"Voice Gender", textToSpeech.Gender},
-                    {"Voice Name", textToSpeech.VoiceName},
-                    {"style", textToSpeech.Style},
-                    {"Synthesis Time In Seconds", subBlockRenderResponse.SynthesisTimeInSeconds.ToString()},
-                    {"RTF", subBlockRenderResponse.Rtf.ToString()},
-                    {"Voice Model Version", globalContext.MPEUserDetails.VoiceGen},
-                    {"Audio Length", subBlockRenderResponse.RenderLength.ToString()},
-                    {"Voice ID", textToSpeech.VoiceId},
-                    {"Entry point", "SUBBLOCK"},
-                    {"Speed", textToSpeech.Rate.ToString()},
-                    {"Pitch", textToSpeech.Pitch.ToString()},
+                    {StringConstants.MPE_SOURCE, StringConstants.MPE_SOURCE_VALUE},
+                    {StringConstants.MPE_MEDIUM, StringConstants.MPE_MEDIUM_VALUE},
+                    {StringConstants.MPE_PLAN, globalContext.MPEUserDetails.Plan},
+                    {StringConstants.MPE_PLAN_TYPE, globalContext.MPEUserDetails.PlanType},
+                    {StringConstants.MPE_VOICE_LANGUAGE, textToSpeech.Language},
+                    {StringConstants.MPE_VOICE_GENDER, textToSpeech.Gender},
+                    {StringConstants.MPE_VOICE_NAME, textToSpeech.VoiceName},
+                    {StringConstants.MPE_STYLE, textToSpeech.Style},
+                    {StringConstants.MPE_SYNTHESIS_TIME_IN_SECONDS, subBlockRenderResponse.SynthesisTimeInSeconds.ToString()},
+                    {StringConstants.MPE_RTF, subBlockRenderResponse.Rtf.ToString()},
+                    {StringConstants.MPE_VOICE_MODEL_VERSION, globalContext.MPEUserDetails.VoiceGen},
+                    {StringConstants.MPE_AUDIO_LENGTH, subBlockRenderResponse.RenderLength.ToString()},
+                    {StringConstants.MPE_VOICE_ID, textToSpeech.VoiceId},
+                    {StringConstants.MPE_ENTRY_POINT, StringConstants.MPE_ENTRY_POINT_SUBBLOCK},
+                    {StringConstants.MPE_SPEED, textToSpeech.Rate.ToString()},
+                    {StringConstants.MPE_PITCH, textToSpeech.Pitch.ToString()},
                 }
             };
             return mixPanelRequest;
@@ -372,20 +372,20 @@ namespace Soldevik
             Globals globalContext = CurrentContext.Get();
             MixPanelRequest mixPanelRequest = new MixPanelRequest()
             {
-                EventName = "Generate Audio",
+                EventName = StringConstants.MPE_GENERATE_AUDIO,
                 Uid = globalContext.MPEUserDetails.UID,
                 Props = new Dictionary<string, string>{
-                    {"source", "Powerpoint"},
-                    {"medium", "Addon"},
-                    {"Plan", globalContext.MPEUserDetails.Plan},
-                    {"Plan Type", globalContext.MPEUserDetails.PlanType},
-                    {"Voice Language", textToSpeech.Language},
-                    {"Voice Gender", textToSpeech.Gender},
-                    {"Voice Name", textToSpeech.VoiceName},
-                    {"style", textToSpeech.Style},
-                    {"Voice Model Version", globalContext.MPEUserDetails.VoiceGen},
-                    {"Voice ID", textToSpeech.VoiceId},
-                    {"Entry point", "BLOCK"}
+                    {StringConstants.MPE_SOURCE, StringConstants.MPE_SOURCE_VALUE},
+                    {StringConstants.MPE_MEDIUM, StringConstants.MPE_MEDIUM_VALUE},
+                    {StringConstants.MPE_PLAN, globalContext.MPEUserDetails.Plan},
+                    {StringConstants.MPE_PLAN_TYPE, globalContext.MPEUserDetails.PlanType},
+                    {StringConstants.MPE_VOICE_LANGUAGE, textToSpeech.Language},
+                    {StringConstants.MPE_VOICE_GENDER, textToSpeech.Gender},
+                    {StringConstants.MPE_VOICE_NAME, textToSpeech.VoiceName},
+                    {StringConstants.MPE_STYLE, textToSpeech.Style},
+                    {StringConstants.MPE_VOICE_MODEL_VERSION, globalContext.MPEUserDetails.VoiceGen},
+                    {StringConstants.MPE_VOICE_ID, textToSpeech.VoiceId},
+                    {StringConstants.MPE_ENTRY_POINT, StringConstants.MPE_ENTRY_POINT_BLOCK}
                 }
             };
             return mixPanelRequest;
@@ -396,18 +396,18 @@ namespace Soldevik
             Globals globalContext = CurrentContext.Get();
             MixPanelRequest mixPanelRequest = new MixPanelRequest()
             {
-                EventName = "Add to Slide",
+                EventName = StringConstants.MPE_ADD_TO_SLIDE,
                 Uid = globalContext.MPEUserDetails.UID,
                 Props = new Dictionary<string, string>{
-                    {"source", "Powerpoint"},
-                    {"medium", "Addon"},
-                    {"Plan", globalContext.MPEUserDetails.Plan},
-                    {"Plan Type", globalContext.MPEUserDetails.PlanType},
-                    {"Voice Language", textToSpeech.Language},
-                    {"Voice Gender", textToSpeech.Gender},
-                    {"Voice Name", textToSpeech.VoiceName},
-                    {"style", textToSpeech.Style},
-                    {"Entry point", entryPoint}
+                    {StringConstants.MPE_SOURCE, StringConstants.MPE_SOURCE_VALUE},
+                    {StringConstants.MPE_MEDIUM, StringConstants.MPE_MEDIUM_VALUE},
+                    {StringConstants.MPE_PLAN, globalContext.MPEUserDetails.Plan},
+                    {StringConstants.MPE_PLAN_TYPE, globalContext.MPEUserDetails.PlanType},
+                    {StringConstants.MPE_VOICE_LANGUAGE, textToSpeech.Language},
+                    {StringConstants.MPE_VOICE_GENDER, textToSpeech.Gender},
+                    {StringConstants.MPE_VOICE_NAME, textToSpeech.VoiceName},
+                    {StringConstants.MPE_STYLE, textToSpeech.Style},
+                    {StringConstants.MPE_ENTRY_POINT, entryPoint}
                 }
             };
             return mixPanelRequest;
@@ -418,13 +418,13 @@ namespace Soldevik
             Globals globalContext = CurrentContext.Get();
             MixPanelRequest mixPanelRequest = new MixPanelRequest()
             {
-                EventName = "Pause Start",
+                EventName = StringConstants.MPE_PAUSE_START,
                 Uid = globalContext.MPEUserDetails.UID,
                 Props = new Dictionary<string, string>{
-                    {"source", "Powerpoint"},
-                    {"medium", "Addon"},
-                    {"Plan", globalContext.MPEUserDetails.Plan},
-                    {"Plan Type", globalContext.MPEUserDetails.PlanType}
+                    {StringConstants.MPE_SOURCE, StringConstants.MPE_SOURCE_VALUE},
+                    {StringConstants.MPE_MEDIUM, StringConstants.MPE_MEDIUM_VALUE},
+                    {StringConstants.MPE_PLAN, globalContext.MPEUserDetails.Plan},
+                    {StringConstants.MPE_PLAN_TYPE, globalContext.MPEUserDetails.PlanType}
                 }
             };
             return mixPanelRequest;
@@ -433,14 +433,14 @@ namespace Soldevik
             Globals globalContext = CurrentContext.Get();
             MixPanelRequest mixPanelRequest = new MixPanelRequest()
             {
-                EventName = "Pause Success",
+                EventName = StringConstants.MPE_PAUSE_SUCCESS,
                 Uid = globalContext.MPEUserDetails.UID,
                 Props = new Dictionary<string, string>{
-                    {"source", "Powerpoint"},
-                    {"medium", "Addon"},
-                    {"Plan", globalContext.MPEUserDetails.Plan},
-                    {"Plan Type", globalContext.MPEUserDetails.PlanType},
-                    {"Duration", duration}
+                    {StringConstants.MPE_SOURCE, StringConstants.MPE_SOURCE_VALUE},
+                    {StringConstants.MPE_MEDIUM, StringConstants.MPE_MEDIUM_VALUE},
+                    {StringConstants.MPE_PLAN, globalContext.MPEUserDetails.Plan},
+                    {StringConstants.MPE_PLAN_TYPE, globalContext.MPEUserDetails.PlanType},
+                    {StringConstants.MPE_DURATION, duration}
                 }
             };
             return mixPanelRequest;
@@ -450,13 +450,13 @@ namespace Soldevik
             Globals globalContext = CurrentContext.Get();
             MixPanelRequest mixPanelRequest = new MixPanelRequest()
             {
-                EventName = "Pronunciation Start",
+                EventName = StringConstants.MPE_PRONUNCIATION_START,
                 Uid = globalContext.MPEUserDetails.UID,
                 Props = new Dictionary<string, string>{
-                    {"source", "Powerpoint"},
-                    {"medium", "Addon"},
-                    {"Plan", globalContext.MPEUserDetails.Plan},
-                    {"Plan Type", globalContext.MPEUserDetails.PlanType}
+                    {StringConstants.MPE_SOURCE, StringConstants.MPE_SOURCE_VALUE},
+                    {StringConstants.MPE_MEDIUM, StringConstants.MPE_MEDIUM_VALUE},
+                    {StringConstants.MPE_PLAN, globalContext.MPEUserDetails.Plan},
+                    {StringConstants.MPE_PLAN_TYPE, globalContext.MPEUserDetails.PlanType}
                 }
             };
             return mixPanelRequest;
@@ -466,14 +466,14 @@ namespace Soldevik
             Globals globalContext = CurrentContext.Get();
             MixPanelRequest mixPanelRequest = new MixPanelRequest()
             {
-                EventName = "Pronunciation Preview",
+                EventName = StringConstants.MPE_PRONUNCIATION_PREVIEW,
                 Uid = globalContext.MPEUserDetails.UID,
                 Props = new Dictionary<string, string>{
-                    {"source", "Powerpoint"},
-                    {"medium", "Addon"},
-                    {"Plan", globalContext.MPEUserDetails.Plan},
-                    {"Plan Type", globalContext.MPEUserDetails.PlanType},
-                    {"Type", type},
+                    {StringConstants.MPE_SOURCE, StringConstants.MPE_SOURCE_VALUE},
+                    {StringConstants.MPE_MEDIUM, StringConstants.MPE_MEDIUM_VALUE},
+                    {StringConstants.MPE_PLAN, globalContext.MPEUserDetails.Plan},
+                    {StringConstants.MPE_PLAN_TYPE, globalContext.MPEUserDetails.PlanType},
+                    {StringConstants.MPE_TYPE, type},
                 }
             };
             return mixPanelRequest;
@@ -486,17 +486,17 @@ namespace Soldevik
             Globals globalContext = CurrentContext.Get();
             MixPanelRequest mixPanelRequest = new MixPanelRequest()
             {
-                EventName = "Pronunciation Success",
+                EventName = StringConstants.MPE_PRONUNCIATION_SUCCESS,
                 Uid = globalContext.MPEUserDetails.UID,
                 Props = new Dictionary<string, string>{
-                    {"source", "Powerpoint"},
-                    {"medium", "Addon"},
-                    {"Plan", globalContext.MPEUserDetails.Plan},
-                    {"Plan Type", globalContext.MPEUserDetails.PlanType},
-                    {"Pronunciation Level", pronunciationLevel},
-                    {"Entry point", "Pronunciation Dialog"},
-                    {"Action", action},
-                    {"Type", type}
+                    {StringConstants.MPE_SOURCE, StringConstants.MPE_SOURCE_VALUE},
+                    {StringConstants.MPE_MEDIUM, StringConstants.MPE_MEDIUM_VALUE},
+                    {StringConstants.MPE_PLAN, globalContext.MPEUserDetails.Plan},
+                    {StringConstants.MPE_PLAN_TYPE, globalContext.MPEUserDetails.PlanType},
+                    {StringConstants.MPE_PRONUNCIATION_LEVEL, pronunciationLevel},
+                    {StringConstants.MPE_ENTRY_POINT, StringConstants.MPE_ENTRY_POINT_PRONUNCIATION_DIALOG},
+                    {StringConstants.MPE_ACTION, action},
+                    {StringConstants.MPE_TYPE, type}
                 }
             };
             return mixPanelRequest;
@@ -506,14 +506,14 @@ namespace Soldevik
             Globals globalContext = CurrentContext.Get();
             MixPanelRequest mixPanelRequest = new MixPanelRequest()
             {
-                EventName = "Custom Pronunciation Start",
+                EventName = StringConstants.MPE_CUSTOM_PRONUNCIATION_START,
                 Uid = globalContext.MPEUserDetails.UID,
                 Props = new Dictionary<string, string>{
-                    {"source", "Powerpoint"},
-                    {"medium", "Addon"},
-                    {"Plan", globalContext.MPEUserDetails.Plan},
-                    {"Plan Type", globalContext.MPEUserDetails.PlanType},
-                    {"Entry point", entryPoint}
+                    {StringConstants.MPE_SOURCE, StringConstants.MPE_SOURCE_VALUE},
+                    {StringConstants.MPE_MEDIUM, StringConstants.MPE_MEDIUM_VALUE},
+                    {StringConstants.MPE_PLAN, globalContext.MPEUserDetails.Plan},
+                    {StringConstants.MPE_PLAN_TYPE, globalContext.MPEUserDetails.PlanType},
+                    {StringConstants.MPE_ENTRY_POINT, entryPoint}
                 }
             };
             return mixPanelRequest;
@@ -523,14 +523,14 @@ namespace Soldevik
             Globals globalContext = CurrentContext.Get();
             MixPanelRequest mixPanelRequest = new MixPanelRequest()
             {
-                EventName = "Custom Pronunciation Preview",
+                EventName = StringConstants.MPE_CUSTOM_PRONUNCIATION_PREVIEW,
                 Uid = globalContext.MPEUserDetails.UID,
                 Props = new Dictionary<string, string>{
-                    {"source", "Powerpoint"},
-                    {"medium", "Addon"},
-                    {"Plan", globalContext.MPEUserDetails.Plan},
-                    {"Plan Type", globalContext.MPEUserDetails.PlanType},
-                    {"Type", type},
+                    {StringConstants.MPE_SOURCE, StringConstants.MPE_SOURCE_VALUE},
+                    {StringConstants.MPE_MEDIUM, StringConstants.MPE_MEDIUM_VALUE},
+                    {StringConstants.MPE_PLAN, globalContext.MPEUserDetails.Plan},
+                    {StringConstants.MPE_PLAN_TYPE, globalContext.MPEUserDetails.PlanType},
+                    {StringConstants.MPE_TYPE, type},
                 }
             };
             return mixPanelRequest;
@@ -540,14 +540,14 @@ namespace Soldevik
             Globals globalContext = CurrentContext.Get();
             MixPanelRequest mixPanelRequest = new MixPanelRequest()
             {
-                EventName = "Custom Pronunciation Success",
+                EventName = StringConstants.MPE_CUSTOM_PRONUNCIATION_SUCCESS,
                 Uid = globalContext.MPEUserDetails.UID,
                 Props = new Dictionary<string, string>{
-                    {"source", "Powerpoint"},
-                    {"medium", "Addon"},
-                    {"Plan", globalContext.MPEUserDetails.Plan},
-                    {"Plan Type", globalContext.MPEUserDetails.PlanType},
-                    {"Type", type}
+                    {StringConstants.MPE_SOURCE, StringConstants.MPE_SOURCE_VALUE},
+                    {StringConstants.MPE_MEDIUM, StringConstants.MPE_MEDIUM_VALUE},
+                    {StringConstants.MPE_PLAN, globalContext.MPEUserDetails.Plan},
+                    {StringConstants.MPE_PLAN_TYPE, globalContext.MPEUserDetails.PlanType},
+                    {StringConstants.MPE_TYPE, type}
                 }
             };
             return mixPanelRequest;
@@ -560,17 +560,17 @@ namespace Soldevik
             Globals globalContext = CurrentContext.Get();
             MixPanelRequest mixPanelRequest = new MixPanelRequest()
             {
-                EventName = "Apply Settings to All Blocks",
+                EventName = StringConstants.MPE_APPLY_SETTINGS_TO_ALL_BLOCKS,
                 Uid = globalContext.MPEUserDetails.UID,
                 Props = new Dictionary<string, string>{
-                    {"source", "Powerpoint"},
-                    {"medium", "Addon"},
-                    {"Plan", globalContext.MPEUserDetails.Plan},
-                    {"Plan Type", globalContext.MPEUserDetails.PlanType},
-                    {"Copy Voice", voice.ToString()},
-                    {"Copy Style", style.ToString()},
-                    {"Copy Speed", speed.ToString()},
-                    {"Copy Pitch", pitch.ToString()}
+                    {StringConstants.MPE_SOURCE, StringConstants.MPE_SOURCE_VALUE},
+                    {StringConstants.MPE_MEDIUM, StringConstants.MPE_MEDIUM_VALUE},
+                    {StringConstants.MPE_PLAN, globalContext.MPEUserDetails.Plan},
+                    {StringConstants.MPE_PLAN_TYPE, globalContext.MPEUserDetails.PlanType},
+                    {StringConstants.MPE_COPY_VOICE, voice.ToString()},
+                    {StringConstants.MPE_COPY_STYLE, style.ToString()},
+                    {StringConstants.MPE_COPY_SPEED, speed.ToString()},
+                    {StringConstants.MPE_COPY_PITCH, pitch.ToString()}
                 }
             };
             return mixPanelRequest;
@@ -580,13 +580,13 @@ namespace Soldevik
             Globals globalContext = CurrentContext.Get();
             MixPanelRequest mixPanelRequest = new MixPanelRequest()
             {
-                EventName = "Export SRT",
+                EventName = StringConstants.MPE_EXPORT_SRT,
                 Uid = globalContext.MPEUserDetails.UID,
                 Props = new Dictionary<string, string>{
-                    {"source", "Powerpoint"},
-                    {"medium", "Addon"},
-                    {"Plan", globalContext.MPEUserDetails.Plan},
-                    {"Plan Type", globalContext.MPEUserDetails.PlanType}
+                    {StringConstants.MPE_SOURCE, StringConstants.MPE_SOURCE_VALUE},
+                    {StringConstants.MPE_MEDIUM, StringConstants.MPE_MEDIUM_VALUE},
+                    {StringConstants.MPE_PLAN, globalContext.MPEUserDetails.Plan},
+                    {StringConstants.MPE_PLAN_TYPE, globalContext.MPEUserDetails.PlanType}
                 }
             };
             return mixPanelRequest;
@@ -596,13 +596,13 @@ namespace Soldevik
             Globals globalContext = CurrentContext.Get();
             MixPanelRequest mixPanelRequest = new MixPanelRequest()
             {
-                EventName = "Reset Project",
+                EventName = StringConstants.MPE_RESET_PROJECT,
                 Uid = globalContext.MPEUserDetails.UID,
                 Props = new Dictionary<string, string>{
-                    {"source", "Powerpoint"},
-                    {"medium", "Addon"},
-                    {"Plan", globalContext.MPEUserDetails.Plan},
-                    {"Plan Type", globalContext.MPEUserDetails.PlanType}
+                    {StringConstants.MPE_SOURCE, StringConstants.MPE_SOURCE_VALUE},
+                    {StringConstants.MPE_MEDIUM, StringConstants.MPE_MEDIUM_VALUE},
+                    {StringConstants.MPE_PLAN, globalContext.MPEUserDetails.Plan},
+                    {StringConstants.MPE_PLAN_TYPE, globalContext.MPEUserDetails.PlanType}
                 }
             };
             return mixPanelRequest;

@@ -271,7 +271,7 @@ namespace Soldevik
                 paragraph.Inlines.Remove(inlineUI);
 
                 // Mixpanel success Delete Existing
-                mixPanelRequest = helper.CreateEventForPronunciationSuccess("Subblock", "Delete", view.MixpanelActionType);
+                mixPanelRequest = helper.CreateEventForPronunciationSuccess(StringConstants.MPE_PRONUNCIATION_LEVEL_VALUE_SUBBLOCK, StringConstants.MPE_DELETE, view.MixpanelActionType);
             }
             else
             {
@@ -281,7 +281,7 @@ namespace Soldevik
                 pronunciationTextBlock.Alt = view.SelectedAlt ?? "";
                 pronunciationTextBlock.SayAs = view.SayAs;
                 // Mixpanel success Update Existing
-                mixPanelRequest = helper.CreateEventForPronunciationSuccess("Subblock", "Update", view.MixpanelActionType);
+                mixPanelRequest = helper.CreateEventForPronunciationSuccess(StringConstants.MPE_PRONUNCIATION_LEVEL_VALUE_SUBBLOCK, StringConstants.MPE_UPDATE, view.MixpanelActionType);
             }
             JsonSerializerOptions jsonSerializerOptions = new JsonSerializerOptions(JsonSerializerDefaults.Web);
             string jsonString = System.Text.Json.JsonSerializer.Serialize(mixPanelRequest, jsonSerializerOptions);

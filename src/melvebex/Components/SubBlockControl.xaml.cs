@@ -167,7 +167,7 @@ namespace melvebex.Components
             SubBlockText.CaretPosition = inlineUIContainer.ElementEnd;
 
             await SyncIfEdited();
-            TaskPaneControl.PostMixPanelEvent(new MixPanelHelper().CreateEventForPronunciationSuccess("Subblock", "Create", dialog.MixpanelActionType));
+            TaskPaneControl.PostMixPanelEvent(new MixPanelHelper().CreateEventForPronunciationSuccess(StringConstants.MPE_PRONUNCIATION_LEVEL_VALUE_SUBBLOCK, StringConstants.MPE_CREATE, dialog.MixpanelActionType));
         }
     }
 }

@@ -121,11 +121,11 @@ namespace melvebex.Dialogs
         /// </summary>
         private void CustomPronunciationDialog_Loaded(object sender, RoutedEventArgs e)
         {
-            string entryPoint = "Edit";
+            string entryPoint = StringConstants.MPE_EDIT;
             if (PronunciationState == PronunciationStateEnum.CREATE_NEW_PRONUNCIATION)
             {
                 ButtonCreateAndApplyToProject.Visibility = Visibility.Visible;
-                entryPoint = "Create";
+                entryPoint = StringConstants.MPE_CREATE;
             }
 
             Loaded -= CustomPronunciationDialog_Loaded;
@@ -213,7 +213,7 @@ namespace melvebex.Dialogs
                 await APIHelper.SyncPronunciationAsync(jsonString);
 
                 MixPanelHelper mixPanelHelper = new MixPanelHelper();
-                MixPanelRequest mixPanelRequest = mixPanelHelper.CreateEventForCustomPronunciationSuccess(SayAs ? "Alternate Spelling" : "IPA");
+                MixPanelRequest mixPanelRequest = mixPanelHelper.CreateEventForCustomPronunciationSuccess(SayAs ? StringConstants.MPE_ALTERNATE_SPELLING : StringConstants.MPE_TYPE_IPA);
                 jsonString = JsonSerializer.Serialize(mixPanelRequest, options);
                 Task.Run(() => APIHelper.PostMixPanelEventsAsync(jsonString));
 
@@ -350,7 +350,7 @@ namespace melvebex.Dialogs
                                     {
                                         PronunciationAudio.Add((alternate, SayAs), httpResponse.RawBytes);
                                         MixPanelHelper mixPanelHelper = new MixPanelHelper();
-                                        MixPanelRequest mixPanelRequest = mixPanelHelper.CreateEventForCustomPronunciationPreview(SayAs ? "Alternate Spelling" : "IPA");
+                                        MixPanelRequest mixPanelRequest = mixPanelHelper.CreateEventForCustomPronunciationPreview(SayAs ? StringConstants.MPE_ALTERNATE_SPELLING : StringConstants.MPE_TYPE_IPA);
                                         jsonString = JsonSerializer.Serialize(mixPanelRequest, options);
                                         Task.Run(() => APIHelper.PostMixPanelEventsAsync(jsonString));
                                     }

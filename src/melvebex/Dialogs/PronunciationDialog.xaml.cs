@@ -55,7 +55,7 @@ namespace melvebex.Dialogs
         {
             Soldevik.Globals.LOG_FUNCTION();
             GridProgressBar.Visibility = Visibility.Visible;
-            Options.Add(new PronunciationOption { Alt = Word, Label = "Default", SayAs = true, State = PronunciationStateEnum.DEFAULT_PRONUNCIATION_SELECTED, ActionType = "Default" });
+            Options.Add(new PronunciationOption { Alt = Word, Label = "Default", SayAs = true, State = PronunciationStateEnum.DEFAULT_PRONUNCIATION_SELECTED, ActionType = StringConstants.MPE_DEFAULT });
 
             HttpResponse response = await APIHelper.GetPronunciationSuggestions(VoiceId, Word);
             if (HttpStatusCode.OK == response.StatusCode)
@@ -65,7 +65,7 @@ namespace melvebex.Dialogs
                     .Where(list => list != null).SelectMany(list => list);
                 foreach (Suggestion item in suggestions)
                 {
-                    Options.Add(new PronunciationOption { Alt = item.Alt, Label = $"Suggestion {item.Ipa}", SayAs = true, State = PronunciationStateEnum.SMART_PRONUNCIATION_SELECTED, ActionType = "Smart Suggestion" });
+                    Options.Add(new PronunciationOption { Alt = item.Alt, Label = $"Suggestion {item.Ipa}", SayAs = true, State = PronunciationStateEnum.SMART_PRONUNCIATION_SELECTED, ActionType = StringConstants.MPE_SMART_SUGGESTION });
                 }
             }
             else
@@ -85,7 +85,7 @@ namespace melvebex.Dialogs
             Soldevik.Globals.LOG_FUNCTION();
             foreach (Pronunciation pronunciation in CurrentContext.Get().PronunciationList.Where(p => string.Equals(p.Word, Word, StringComparison.OrdinalIgnoreCase)))
             {
-                Options.Add(new PronunciationOption { Alt = pronunciation.Alternate, Label = pronunciation.SayAs ? "Custom spelling" : "Custom IPA", SayAs = pronunciation.SayAs, State = PronunciationStateEnum.CUSTOM_PRONUNCIATION_SELECTED, ActionType = "Custom" });
+                Options.Add(new PronunciationOption { Alt = pronunciation.Alternate, Label = pronunciation.SayAs ? "Custom spelling" : "Custom IPA", SayAs = pronunciation.SayAs, State = PronunciationStateEnum.CUSTOM_PRONUNCIATION_SELECTED, ActionType = StringConstants.MPE_CUSTOM });
             }
         }
 
@@ -183,7 +183,7 @@ namespace melvebex.Dialogs
             PronunciationStateEnum = state;
             SelectedAlt = dialog.ExistingAlternateWord;
             SayAs = dialog.SayAs;
-            MixpanelActionType = "Custom";
+            MixpanelActionType = StringConstants.MPE_CUSTOM;
             CloseWindow(true);
         }
 
@@ -191,7 +191,7 @@ namespace melvebex.Dialogs
         {
             Soldevik.Globals.LOG_FUNCTION();
             PronunciationStateEnum = PronunciationStateEnum.Delete;
-            MixpanelActionType = "Default";
+            MixpanelActionType = StringConstants.MPE_DEFAULT;
             CloseWindow(true);
         }
 
