@@ -70,7 +70,7 @@ namespace melvebex
         private void ButtonHelp_Click(object sender, RibbonControlEventArgs e)
         {
             Soldevik.Globals.LOG_FUNCTION("ButtonHelp_Click");
-            Process.Start("http://voicestudio.example/integrations/voice-over-powerpoint");
+            Process.Start(Soldevik.ClientConfig.LINK_VOICE_OVER_PPT);
         }
     }
 }

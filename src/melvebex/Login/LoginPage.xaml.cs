@@ -105,7 +105,7 @@ namespace melvebex.Login
             var globals = CurrentContext.Get();
             LoginThread = new Thread(new ThreadStart(() =>
             {
-                HandleLogin("LOGIN", globals);
+                HandleLogin(StringConstants.LOGIN, globals);
             }));
             LoginThread.Start();
         }
@@ -116,7 +116,7 @@ namespace melvebex.Login
             var globals = CurrentContext.Get();
             LoginThread = new Thread(new ThreadStart(() =>
             {
-                HandleLogin("CREATE_ACCOUNT", globals);
+                HandleLogin(StringConstants.CREATE_ACCOUNT, globals);
             }));
             LoginThread.Start();
         }

@@ -139,7 +139,7 @@ namespace melvebex.SettingsPage
                 string displayName = workspace.DisplayName;
                 if (0 == displayName.Length)
                 {
-                    displayName = "Untitled Workspace";
+                    displayName = StringConstants.UNTITLED_WORKSPACE;
                 }
                 WorkspacesList.Add(new WorkspaceDetails
                 {
