@@ -591,7 +591,7 @@ namespace melvebex
         {
             MemoryStream memoryStream = new MemoryStream(audio);
             return CustomPronunciationDialog.IdentifyAudioFormat(audio) == AudioFormat.WAV
-                ? (IWaveProvider)new WaveFileReader(memoryStream)
+                ? new WaveFileReader(memoryStream)
                 : new Mp3FileReader(memoryStream);
         }
 
